@@ -1,0 +1,8 @@
+namespace Solar2
+{
+    /// <summary>
+    /// Takes no arguments and returns nothing.
+    /// </summary>
+    public delegate void RespawnPlayerFunction();
+
+}

@@ -1,0 +1,66 @@
+using Microsoft.Xna.Framework;
+using Power;
+
+namespace Solar2
+{
+    public class XenosPlanet3 : Mission
+    {
+        public XenosPlanet3(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+            : base(world, "m_xenosPlanet3", requiredPlayerBodyType, missionIndicator, requiredMissions)
+        {
+            
+        }
+
+        public override void Begin()
+        {
+            api.ClearAllMessages();
+            api.AddStaticMessageToQueue(MQ.Left, MI.Get, Strung.Get("mission_xenosplanet3_message1"), false, null);
+            // The fleet appears just beyond the screen edge at a random angle, with a 300 margin,
+            // around the player's safe position.
+            Vector2 _spawnPosition = world.Camera.BeyondScreen(api.SafePlayerPosition(), Funk.RandAngle(), 300f);
+            // AllShipsDead is the only success path; it fires once the fleet is fully destroyed.
+            api.SpawnXenosFleet(10, AllShipsDead, 4, 3, 4, _spawnPosition, 200f);
+        }
+
+        public override void MissionFail(MissionFailReason reason)
+        {
+            switch (reason)
+            {
+                case MissionFailReason.Abort:
+                    api.EndMission(false);
+                    break;
+                case MissionFailReason.PlayerControlChange:
+                    // A null control is ignored; only a new body of the wrong type fails the
+                    // mission.
+                    if (world.Player.Control != null && !PlayerIsRequiredType()) api.EndMission(false);
+                    break;
+                case MissionFailReason.PlayerDestroyed:
+                    api.EndMission(false, true);
+                    api.AddTimedMessageToQueue(MQ.Left, 7, Strung.Get("mission_xenosplanet3_fail"), HUD.MessageTimeTiny, null);
+                    break;
+                case MissionFailReason.ManualRespawn:
+                    api.EndMission(false);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// This also clears queued messages and removes any remaining fleet, so an aborted attempt
+        /// leaves no ships behind.
+        /// </summary>
+        public override void Reset()
+        {
+            api.ClearAllMessages();
+            api.ClearAllMonitors();
+            api.ClearAllMissionObjects();
+            api.ClearAllSimpleIndicators();
+            api.ClearXenosFleet();
+        }
+
+        private void AllShipsDead(int eventID)
+        {
+            api.EndMission(true);
+            api.AddTimedMessageToQueue(MQ.Left, 1, Strung.Get("mission_xenosplanet3_success"), HUD.MessageTimeTiny, null);
+        }
+    }
+}
