@@ -1,10 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using Power.Graphics;
 using Power;
 using Microsoft.Xna.Framework.Graphics;
-using Power.Graphics.Animations;
 
 namespace Power
 {

@@ -1,4 +1,3 @@
-using Power.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,7 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Power.Graphics;
-using Power.Maths;
 
 namespace Power
 {

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using SpriteSheetRuntime;
-using Power.Data;
 
 namespace Power
 {

@@ -12,7 +12,7 @@ namespace Power
 	/// sheet, blend mode, camera mode and optional draw predicate, plus a fixed-size buffer of
 	/// sprites for sorted drawing.
 	/// </summary>
-	public class GraphicsManager
+	public class GraphicsDepthManager
 	{
 		public SamplerState DefaultSamplerState;
 		private List<SpriteSheetRuntime.SpriteSheet> SpriteSheets;
@@ -36,7 +36,7 @@ namespace Power
 		private List<TempBatchObject> tempBatchList;
 		private int activeObjects;
 
-		public GraphicsManager ()
+		public GraphicsDepthManager ()
 		{
 			// The temp buffer never grows, so at most ten sprites can be queued between calls to
 			// SortAndDrawTemp.

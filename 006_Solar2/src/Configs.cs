@@ -1,4 +1,3 @@
-using Power.Core;
 
 namespace Solar2
 {

@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SpriteSheetRuntime;
-using SpriteSheetRuntime.AnimParameters;
 using Power;
-using Power.XACT3;
 
 namespace Solar2
 {

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Power;
-using Power.Util;
 
 using SpriteSheetRuntime;
 

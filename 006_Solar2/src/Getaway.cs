@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 using Power;
-using Power.Util;
 
 namespace Solar2 {
 	/// <summary>

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using Power;
 
 using PowerRuntime;
-using PowerRuntime.AppSpecific;
-using PowerRuntime.Components;
-using PowerRuntime.Systems;
 
 using SpriteSheetRuntime;
 

@@ -175,7 +175,7 @@ namespace Solar2
         /// <summary>
         /// TextBox must be non-null here; the text is drawn offset by Position.
         /// </summary>
-        public virtual void Draw(SpriteBatch spriteBatch, SpriteSheetCollection sheets, float alpha)
+        public virtual void Draw(SpriteBatch spriteBatch, SpriteSheet sheets, float alpha)
         {
             TextBox.Adjust = Position;
             TextBox.Draw(spriteBatch, sheets, alpha);

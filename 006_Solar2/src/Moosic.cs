@@ -1,3 +1,4 @@
+using Timer = Power.Timer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

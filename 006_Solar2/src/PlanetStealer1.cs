@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using Power;
 
 using PowerRuntime;
-using PowerRuntime.AppSpecific;
-using PowerRuntime.Components;
-using PowerRuntime.Systems;
 
 using SpriteSheetRuntime;
 

@@ -7,9 +7,6 @@ using SpriteSheetRuntime;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Power.UI;
-using Power.Core;
-using Power.Particles;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Audio;
 

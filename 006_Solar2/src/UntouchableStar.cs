@@ -5,9 +5,6 @@ using System.Linq;
 using Power;
 
 using PowerRuntime;
-using PowerRuntime.AppSpecific;
-using PowerRuntime.Components;
-using PowerRuntime.Systems;
 
 using SpriteSheetRuntime;
 

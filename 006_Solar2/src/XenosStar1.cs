@@ -1,9 +1,6 @@
 using Power;
 
 using PowerRuntime;
-using PowerRuntime.AppSpecific;
-using PowerRuntime.Components;
-using PowerRuntime.Systems;
 
 using SpriteSheetRuntime;
 
