@@ -257,7 +257,7 @@ namespace Power
 		#endregion
 
 		#region Sound Effect Culling
-		public bool PlayInstance(SoundEffectInstance instance, int priority, bool force)
+		public bool PlayInstance(SoundEffectInstance instance, int priority, bool force = false)
 		{
 			return PlayInstance(instance, null, priority, force);
 		}

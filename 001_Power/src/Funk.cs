@@ -16,6 +16,8 @@ namespace Power
 		static Random R;
 		public static Random GetR { get { if (R == null) { R = new Random(); } return R; } }
 
+		public const float pi = MathHelper.Pi;
+
 		//calculate the shooter needed to fire her plasma kitty fangs very very fast
 		//by defining a little spread based on speed, so the spread gets wider with very high speed, and narrower with slow speed
 		public static Vector2 RandSpread(Vector2 dir, float speed, float spreadMagnitude)
@@ -407,7 +409,7 @@ namespace Power
 			return -1 / frameRate / (float)Math.Log(frictionFactor);
 		}
 
-		public static float FIDividor(float easeFactor, float elapsedTime, float frameRateEaseFactorWouldBeAppliedAt)
+		public static float FIDividor(float easeFactor, float elapsedTime, float frameRateEaseFactorWouldBeAppliedAt = 60f)
 		{
 			// Gives elapsed frames divided by easeFactor. With easeFactor 4 at 60 fps and dt =
 			// 1/30, the result is 0.5.
@@ -581,7 +583,7 @@ namespace Power
 		}
 
 		//Gets the angle of a vector
-		public static float VectorToAngle(Vector2 vector)
+		public static float VectorToAngle(this Vector2 vector)
 		{
 			return (float)Math.Atan2(vector.Y, vector.X);
 		}

@@ -97,7 +97,7 @@ namespace Power
 		/// Returns a sound that is either currently unused, or the next one in the cycle if forced
 		/// </summary>
 		/// <param name="force">should we force a sound instance if all are playing?</param>
-		public SoundEffectInstance GetInstance(bool force)
+		public SoundEffectInstance GetInstance(bool force = false)
 		{
 			// A pool with zero instances never supplies one.
 			if (instances.Length == 0)

@@ -341,7 +341,16 @@ namespace Power
     }
 
     /// <summary>
-    /// Alignment for entities
+    /// Alignment for entities. The low two bits place horizontally (0 left, 1 center, 2 right) and
+    /// the next two vertically (0 top, 4 middle, 12 bottom), so a horizontal name ORed with a
+    /// vertical one gives the combined place, e.g. Left | Bottom is BottomLeft. Top is 0, so a
+    /// bare horizontal name (left, center, right, LeftCK, RightCK) sits at the top.
     /// </summary>
-    public enum Align { Left = 0, Center = 1, Right = 2, TopLeft = 3, TopCenter = 4, TopRight = 5, BottomLeft = 6, BottomCenter = 7, BottomRight = 8 }
+    public enum Align
+    {
+        TopLeft = 0, TopCenter = 1, TopRight = 2, Left = 4, Center = 5, Right = 6, BottomLeft = 12, BottomCenter = 13, BottomRight = 14,
+        left = TopLeft, LeftCK = TopLeft, center = TopCenter, right = TopRight, RightCK = TopRight, TopRightLeft = TopRight,
+        Top = TopLeft, middle = Left, CenteredY = Left, Bottom = BottomLeft,
+        CenterLeft = Left, CENTER = Center, CenterRight = Right
+    }
 }

@@ -143,8 +143,15 @@ namespace Power
 
 		/// <summary>
 		/// The overloads without an explicit depth take the next value of a running counter, so
-		/// later additions get higher depths and, after SortDepths, are drawn earlier.
+		/// later additions get higher depths and, after SortDepths, are drawn earlier. The one
+		/// taking only the object is for objects that begin their own batch (GPU particles, the
+		/// nebula, cutscenes): no sheet, and the batch is left ended while they draw.
 		/// </summary>
+		public void AddDepth(IDrawableObject depthObject)
+		{
+			AddDepth(depthObject, null, DrawMethod.NoSpriteBatch, CameraMethod.Camera, null);
+		}
+
 		public void AddDepth(IDrawableObject depthObject, string sheetName)
 		{
 			AddDepth(depthObject, sheetName, DrawMethod.AlphaBlend, CameraMethod.Camera, null);
@@ -202,7 +209,7 @@ namespace Power
 		/// Swaps the object while keeping its depth, modes and slot in the list. Adding the new key
 		/// before removing the old one throws if both are the same object.
 		/// </summary>
-		public void UpdateDepth(IDrawableObject old, IDrawableObject updated)
+		public void ReplaceDepth(IDrawableObject old, IDrawableObject updated)
 		{
 			if(depthObjects.Contains(old))
 			{
@@ -422,7 +429,12 @@ namespace Power
 	}
 	
 	
-	public class TextBox : IDrawableObject
+	/// <summary>
+	/// Text drawn inside a box: the box is the Container's Position, Width and Height, and
+	/// TextAlign places the text in it. A zero Width or Height makes that side align on the
+	/// Position itself, e.g. Right with Width 0 ends the text at Position.X.
+	/// </summary>
+	public class TextBox : Container, IDrawableObject
 	{
 		/// <summary>
 		/// A global switch that overrides UseOutline on every TextBox.
@@ -432,15 +444,20 @@ namespace Power
 
 		public StringBuilder TextBuilder = new StringBuilder(40);
 		public string Text;
-		public float TextBoxWidth;
-		public TextBoxAlign Align;
+		public Align TextAlign;
 
-		public Vector2 Position = Vector2.Zero;
-		public Color Color = Color.White;
-		public float Alpha = 1;
+		public Color TextColor = Color.White;
 		public float Rotation;
 		public Vector2 Origin = Vector2.Zero;
-		public Vector2 Scale = Vector2.One;
+		public Vector2 ScaleVector = Vector2.One;
+		/// <summary>
+		/// The same scale on both axes; reads the X scale.
+		/// </summary>
+		public float Scale { get { return ScaleVector.X; } set { ScaleVector = new Vector2(value); } }
+		/// <summary>
+		/// Offset added to the position by the Draw forms that take a sprite sheet.
+		/// </summary>
+		public Vector2 Adjust = Vector2.Zero;
 		
 		public SpriteEffects Flip;
 
@@ -449,6 +466,14 @@ namespace Power
 		public float OutlineDisplacement;
 		public Color OutlineColor = Color.White;
 
+
+		/// <summary>
+		/// Used to draw text set later through Text, SetText or TextBuilder.
+		/// </summary>
+		public TextBox(SpriteFont font)
+		{
+			Font = font;
+		}
 
 		/// <summary>
 		/// Used to draw text.
@@ -466,65 +491,100 @@ namespace Power
 		{
 			Font = font;
 			Text = text;
-			Scale = scale;
+			ScaleVector = scale;
 		}
 
 		/// <summary>
-		/// Used to draw a box of text. Align decides the text allignment inside of the box.
+		/// Used to draw a box of text. TextAlign decides the text allignment inside of the box.
 		/// </summary>
 		public TextBox(SpriteFont font, string text, Vector2 scale, float textBoxWidth)
 		{
 			Font = font;
 			Text = text;
-			Scale = scale;
-			TextBoxWidth = textBoxWidth;
+			ScaleVector = scale;
+			Width = (int)textBoxWidth;
 		}
 
 		/// <summary>
-		/// Used to draw a box of text. Align decides the text allignment inside of the box.
+		/// Used to draw a box of text. TextAlign decides the text allignment inside of the box.
 		/// </summary>
 		public TextBox(SpriteFont font, string text, Vector2 scale, float textBoxWidth, TextBoxAlign boxAlign)
 		{
 			Font = font;
 			Text = text;
-			Scale = scale;
-			TextBoxWidth = textBoxWidth;
-			SetAlign(boxAlign);
+			ScaleVector = scale;
+			Width = (int)textBoxWidth;
+			SetAlign((Align)boxAlign);
 		}
 
 		/// <summary>
-		/// Recomputes Origin for the current Align; call it after Text, Scale or TextBoxWidth
-		/// change, since Origin is not updated automatically.
+		/// Recomputes Origin for the current TextAlign. Draw reruns it, so Origin follows changes
+		/// to Text, ScaleVector, Width and Height.
 		/// </summary>
 		public void SetAlign()
 		{
-			SetAlign(Align);
+			SetAlign(TextAlign);
 		}
 
-		public void SetAlign(TextBoxAlign boxAlign)
+		/// <summary>
+		/// The box size is divided by the scale because Origin is in unscaled text space; e.g. text
+		/// 100 wide, box 300, scale 2 and a centred align give origin 50 - 75 = -25, shifting the
+		/// text right by 50 pixels to centre it.
+		/// </summary>
+		public void SetAlign(Align boxAlign)
 		{
-			Align = boxAlign;
-			switch (boxAlign) {
-				case TextBoxAlign.Left:
-				Origin = Vector2.Zero;
-					break;
-				// TextBuilder is measured only when Text is null or empty, matching the string
-				// that Draw renders. The box width is divided by Scale.X because Origin is in
-				// unscaled text space; e.g. text 100 wide, box 300, scale 2 gives origin 50 - 75 =
-				// -25, shifting the text right by 50 pixels to centre it.
-				case TextBoxAlign.Center: 
-					if(string.IsNullOrEmpty(Text))
-						Origin = new Vector2((Font.MeasureString(TextBuilder).X / 2) - (TextBoxWidth / Scale.X / 2), 0);
-					else
-						Origin = new Vector2((Font.MeasureString(Text).X / 2) - (TextBoxWidth / Scale.X / 2), 0); 
-					break;
-				case TextBoxAlign.Right: 
-					if(string.IsNullOrEmpty(Text))
-						Origin = new Vector2((Font.MeasureString(TextBuilder).X) - (TextBoxWidth / Scale.X), 0); 
-					else
-						Origin = new Vector2((Font.MeasureString(Text).X) - (TextBoxWidth / Scale.X), 0); 
-					break;
-			}
+			TextAlign = boxAlign;
+			Vector2 size = MeasureText();
+			Origin = new Vector2((size.X - Width / ScaleVector.X) * OnAlignRelativeX(boxAlign), (size.Y - Height / ScaleVector.Y) * OnAlignRelativeY(boxAlign));
+		}
+
+		/// <summary>
+		/// Unscaled size of the string Draw renders: TextBuilder is measured only when Text is null
+		/// or empty.
+		/// </summary>
+		private Vector2 MeasureText()
+		{
+			if(string.IsNullOrEmpty(Text))
+				return Font.MeasureString(TextBuilder);
+			return Font.MeasureString(Text);
+		}
+
+		/// <summary>
+		/// Size of the text as drawn, with ScaleVector applied.
+		/// </summary>
+		public Vector2 TextSize()
+		{
+			return MeasureText() * ScaleVector;
+		}
+
+		public float TextHeight()
+		{
+			return TextSize().Y;
+		}
+
+		/// <summary>
+		/// Shows text instead of TextBuilder; null leaves both empty, for text built in TextBuilder
+		/// afterwards.
+		/// </summary>
+		public void SetText(string text)
+		{
+			TextBuilder.Clear();
+			Text = text;
+		}
+
+		/// <summary>
+		/// Shows the formatted text through TextBuilder.
+		/// </summary>
+		public void SetTextFormat(string format, params object[] args)
+		{
+			ClearText();
+			TextBuilder.AppendFormat(format, args);
+		}
+
+		public void ClearText()
+		{
+			Text = null;
+			TextBuilder.Clear();
 		}
 
 		public void SetOutline(float outlineDisplacement, Color outlineColor)
@@ -535,53 +595,59 @@ namespace Power
 		}
 
 		/// <summary>
-		/// Returns the screen-space rectangle of the scaled text. It ignores Rotation and Origin
-		/// and uses Align instead, so it can differ from where Draw places the text if SetAlign was
-		/// not rerun.
+		/// Returns the rectangle of the scaled text placed by TextAlign in the box at Position. It
+		/// ignores Rotation.
 		/// </summary>
 		public Rectangle BoundingRectangle()
 		{
-			Vector2 size;
-			if(!string.IsNullOrEmpty(Text))
-				size = Font.MeasureString(Text);
-			else
-				size = Font.MeasureString(TextBuilder);
-
-			size.X = size.X * Scale.X;
-			size.Y = size.Y * Scale.Y;
-			if(Align == TextBoxAlign.Left)
-				return new Rectangle((int)Position.X, (int)Position.Y, (int)size.X, (int)size.Y);
-			else if(Align == TextBoxAlign.Center)
-			{
-				Vector2 pos = Position + new Vector2(TextBoxWidth, 0)/2 - new Vector2(size.X, 0)/2;
-				return new Rectangle((int)pos.X, (int)pos.Y, (int)size.X, (int)size.Y);
-			}
-			else if(Align == TextBoxAlign.Right)
-			{
-				Vector2 pos = Position + new Vector2(TextBoxWidth, 0) - new Vector2(size.X, 0);
-				return new Rectangle((int)pos.X, (int)pos.Y, (int)size.X, (int)size.Y);
-			}
-			else
-				throw new Exception("Where am align? "+Align);
+			return TextRectangle(Position);
 		}
 
+		/// <summary>
+		/// The rectangle of the scaled text in root space, from DerivedPosition; menu items add
+		/// their own offset to it for mouse hit-testing.
+		/// </summary>
+		public Rectangle DerivedTextRectangle()
+		{
+			return TextRectangle(DerivedPosition());
+		}
+
+		private Rectangle TextRectangle(Vector2 boxPosition)
+		{
+			Vector2 size = TextSize();
+			Vector2 pos = boxPosition + new Vector2((Width - size.X) * OnAlignRelativeX(TextAlign), (Height - size.Y) * OnAlignRelativeY(TextAlign));
+			return new Rectangle((int)pos.X, (int)pos.Y, (int)size.X, (int)size.Y);
+		}
+
+		/// <summary>
+		/// The box area grown by HitAreaBuffer.
+		/// </summary>
+		public Rectangle DerivedHitArea()
+		{
+			return DerivedHitArea(HitAreaBuffer);
+		}
 
 		public void WrapText()
 		{
-			Text = WrapText(Font, Text, TextBoxWidth, Scale.X, false);
+			Text = WrapText(Font, Text, Width, ScaleVector.X, false);
 		}
 
 		public void WrapText(bool clearNewLines)
 		{
-			Text = WrapText(Font, Text, TextBoxWidth, Scale.X, clearNewLines);
+			Text = WrapText(Font, Text, Width, ScaleVector.X, clearNewLines);
 		}
 
 		public virtual void Draw (SpriteBatch spriteBatch, SpriteSheetRuntime.SpriteSheet spriteSheet)
 		{
-			Draw(spriteBatch, Vector2.Zero, 1);
+			Draw(spriteBatch, Adjust, 1);
 		}
 
-		public virtual void Draw(SpriteBatch spriteBatch)
+		public virtual void Draw(SpriteBatch spriteBatch, SpriteSheetRuntime.SpriteSheet spriteSheet, float localAlpha)
+		{
+			Draw(spriteBatch, Adjust, localAlpha);
+		}
+
+		public override void Draw(SpriteBatch spriteBatch)
 		{
 			Draw(spriteBatch,Vector2.Zero, 1);
 		}
@@ -595,19 +661,25 @@ namespace Power
 		{
 			Draw(spriteBatch, localPosition, 1);
 		}
+
+		public virtual void Draw(SpriteBatch spriteBatch, float localAlpha, Vector2 localPosition)
+		{
+			Draw(spriteBatch, localPosition, localAlpha);
+		}
 		
 		/// <summary>
-		/// A non-empty Text takes priority over TextBuilder. Color is scaled by both alphas, so a
-		/// localAlpha of 0.5 on Alpha 0.8 gives 0.4 opacity.
+		/// A non-empty Text takes priority over TextBuilder. TextColor is scaled by both alphas, so
+		/// a localAlpha of 0.5 on Alpha 0.8 gives 0.4 opacity.
 		/// </summary>
 		public virtual void Draw(SpriteBatch spriteBatch, Vector2 localPosition, float localAlpha)
 		{
+			SetAlign();
 			if(UseOutline && !DisableOutlining)
 				DrawWithOutline(spriteBatch, localPosition, localAlpha, OutlineDisplacement, OutlineColor);
 			else if(string.IsNullOrEmpty(Text))
-				spriteBatch.DrawString(Font, TextBuilder, Position + localPosition, Color * (Alpha * localAlpha), Rotation, Origin, Scale, Flip, 1f);
+				spriteBatch.DrawString(Font, TextBuilder, Position + localPosition, TextColor * (Alpha * localAlpha), Rotation, Origin, ScaleVector, Flip, 1f);
 			else
-				spriteBatch.DrawString(Font, Text, Position + localPosition, Color * (Alpha * localAlpha), Rotation, Origin, Scale, Flip, 1f);
+				spriteBatch.DrawString(Font, Text, Position + localPosition, TextColor * (Alpha * localAlpha), Rotation, Origin, ScaleVector, Flip, 1f);
 		}
 
 		/// <summary>
@@ -620,19 +692,19 @@ namespace Power
 			Color c = outlineColor * (Alpha * localAlpha);
 			if(string.IsNullOrEmpty(Text))
 			{
-				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(-displacement, -displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(displacement, -displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(displacement, displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(-displacement, displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, TextBuilder, pos, Color * (Alpha * localAlpha), Rotation, Origin, Scale, Flip, 1f);
+				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(-displacement, -displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(displacement, -displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(displacement, displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, TextBuilder, pos + new Vector2(-displacement, displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, TextBuilder, pos, TextColor * (Alpha * localAlpha), Rotation, Origin, ScaleVector, Flip, 1f);
 			}
 			else
 			{
-				spriteBatch.DrawString(Font, Text, pos + new Vector2(-displacement, -displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, Text, pos + new Vector2(displacement, -displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, Text, pos + new Vector2(displacement, displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, Text, pos + new Vector2(-displacement, displacement), c, Rotation, Origin, Scale, Flip, 1f);
-				spriteBatch.DrawString(Font, Text, pos, Color * (Alpha * localAlpha), Rotation, Origin, Scale, Flip, 1f);
+				spriteBatch.DrawString(Font, Text, pos + new Vector2(-displacement, -displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, Text, pos + new Vector2(displacement, -displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, Text, pos + new Vector2(displacement, displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, Text, pos + new Vector2(-displacement, displacement), c, Rotation, Origin, ScaleVector, Flip, 1f);
+				spriteBatch.DrawString(Font, Text, pos, TextColor * (Alpha * localAlpha), Rotation, Origin, ScaleVector, Flip, 1f);
 			}
 		}
 

@@ -45,6 +45,39 @@ namespace Power
         private List<Vector2> activeTouchPositions = new List<Vector2>(10);
 
         /// <summary>
+        /// The kind of input used last: Touch, Mouse, Keyboard or Xbox (a gamepad).
+        /// </summary>
+        public InputActive CurrentInput { get; private set; } = InputActive.Keyboard;
+
+        /// <summary>
+        /// Touch or Mouse, whichever pointer was used last, or Controller once keys or a gamepad
+        /// are used after it.
+        /// </summary>
+        public InputActive CurrentPointerInput { get; private set; } = InputActive.Mouse;
+
+        /// <summary>
+        /// Touch or Mouse, whichever was used last; taps come from it, even while keys are used.
+        /// </summary>
+        private InputActive pointerDevice = InputActive.Mouse;
+
+        /// <summary>
+        /// Keyboard or Xbox, whichever of the two was used last.
+        /// </summary>
+        public InputActive CurrentButtonInput { get; private set; } = InputActive.Keyboard;
+
+        /// <summary>
+        /// True when the mouse moved, scrolled or changed a button since the last Update.
+        /// </summary>
+        public bool MouseUsed { get; private set; }
+
+        /// <summary>
+        /// The keyboard state of the first player, which on a computer is the only keyboard.
+        /// </summary>
+        public KeyboardState CurrentKeyboardState {
+            get { return CurrentKeyboardStates[(int)PlayerIndex.One]; }
+        }
+
+        /// <summary>
         /// Constructs a new input state.
         /// </summary>
         public InputState()
@@ -137,18 +170,41 @@ namespace Power
             touchCollection = TouchPanel.GetState();
             activeTouchPositions.Clear();
 
-            // The previous value is saved before the new touch count is read. The click helpers
+            MouseUsed = CurrentMouseState.X != LastMouseState.X || CurrentMouseState.Y != LastMouseState.Y ||
+                CurrentMouseState.LeftButton != LastMouseState.LeftButton ||
+                CurrentMouseState.RightButton != LastMouseState.RightButton ||
+                CurrentMouseState.MiddleButton != LastMouseState.MiddleButton || ScrollWheelTicks() != 0;
+
+            PlayerIndex anyPlayer;
+            if (touchCollection.Count > 0) {
+                CurrentInput = CurrentPointerInput = pointerDevice = InputActive.Touch;
+            } else if (MouseUsed) {
+                CurrentInput = CurrentPointerInput = pointerDevice = InputActive.Mouse;
+            }
+            if (AnyKeyPressed(out anyPlayer)) {
+                CurrentInput = CurrentButtonInput = InputActive.Keyboard;
+                CurrentPointerInput = InputActive.Controller;
+            } else if (AnyButtonPressed(out anyPlayer)) {
+                CurrentInput = CurrentButtonInput = InputActive.Xbox;
+                CurrentPointerInput = InputActive.Controller;
+            }
+
+            // The previous value is saved before the new touch count is read. The tap helpers
             // depend on this pair to find the frame where contact starts or ends.
             previousTapped = currentTapped;
             if (touchCollection.Count > 0) {
                 currentTapped = true;
                 // Only the first touch sets tapPosition. When no touch is present it keeps the
-                // last position, so MousePosition stays at the last contact point.
+                // last position, so TapPosition stays at the last contact point.
                 tapPosition = touchCollection[0].Position;
 
                 foreach (var touchLocation in touchCollection) {
                     activeTouchPositions.Add(touchLocation.Position);
                 }
+            } else if (pointerDevice == InputActive.Mouse) {
+                // Without touch the mouse is the pointer: its left button taps where it points.
+                currentTapped = CurrentMouseState.LeftButton == ButtonState.Pressed;
+                tapPosition = MousePosition();
             } else {
                 currentTapped = false;
             }
@@ -179,27 +235,65 @@ namespace Power
         }
 
         /// <summary>
-        /// This is driven by touch, not CurrentMouseState. It is true only for the single frame in
-        /// which every touch has lifted after at least one was present.
+        /// A tap is a touch, or the left mouse button while the mouse is the pointer. This is true
+        /// only for the single frame in which every touch has lifted after at least one was
+        /// present.
         /// </summary>
-        public bool IsLeftMouseClick()
+        public bool IsTapClickUp()
         {
             return !currentTapped && previousTapped;
         }
 
-        public bool IsLeftMouseClickDown()
+        public bool IsTapClickDown()
         {
             // True only on the first frame of contact. Holding a finger down gives true here once,
-            // then IsLeftMouseDown on every frame.
+            // then IsTapDown on every frame.
             return currentTapped && !previousTapped;
         }
 
-        public bool IsLeftMouseDown()
+        public bool IsTapDown()
         {
             return currentTapped;
         }
 
-        public bool IsRightMouseClick()
+        /// <summary>
+        /// This returns the first touch point from the latest frame that had a touch (or the mouse
+        /// position while the mouse is the pointer), and Vector2.Zero before any.
+        /// </summary>
+        public Vector2 TapPosition()
+        {
+            return tapPosition;
+        }
+
+        /// <summary>
+        /// True on the frame a double tap gesture arrives, with its position.
+        /// </summary>
+        public bool IsDoubleTap(out Vector2 position)
+        {
+            GestureSample gesture;
+            bool doubleTap = IsGesture(GestureType.DoubleTap, out gesture);
+            position = gesture.Position;
+            return doubleTap;
+        }
+
+        public bool IsLeftMouseClickUp()
+        {
+            return (CurrentMouseState.LeftButton == ButtonState.Released) &&
+                (LastMouseState.LeftButton == ButtonState.Pressed);
+        }
+
+        public bool IsLeftMouseClickDown()
+        {
+            return (CurrentMouseState.LeftButton == ButtonState.Pressed) &&
+                (LastMouseState.LeftButton == ButtonState.Released);
+        }
+
+        public bool IsLeftMouseDown()
+        {
+            return CurrentMouseState.LeftButton == ButtonState.Pressed;
+        }
+
+        public bool IsRightMouseClickDown()
         {
             return (CurrentMouseState.RightButton == ButtonState.Pressed) && 
                 (LastMouseState.RightButton == ButtonState.Released);
@@ -211,13 +305,9 @@ namespace Power
                 (LastMouseState.MiddleButton == ButtonState.Released);
         }
 
-        /// <summary>
-        /// This returns the first touch point from the latest frame that had a touch, and
-        /// Vector2.Zero before any touch.
-        /// </summary>
         public Vector2 MousePosition()
         {
-            return tapPosition;
+            return new Vector2(CurrentMouseState.X, CurrentMouseState.Y);
         }
 
         public int ScrollWheelTicks()
@@ -264,7 +354,7 @@ namespace Power
 
         /// <summary>
         /// This reads TouchPanel directly instead of the snapshot taken in Update, so it can
-        /// disagree with IsLeftMouseDown and NoTouch within the same frame.
+        /// disagree with IsTapDown and NoTouch within the same frame.
         /// </summary>
         public bool IsTouchDown(out Vector2 position)
         {
@@ -391,6 +481,33 @@ namespace Power
         }
 
         /// <summary>
+        /// True if any of the keys was newly pressed during this update, by any player.
+        /// </summary>
+        public bool IsNewKeyPress(params Keys[] keys)
+        {
+            PlayerIndex playerIndex;
+            for (int i = 0; i < keys.Length; i++) {
+                if (IsNewKeyPress(keys[i], null, out playerIndex)) {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// True while any of the keys is held on CurrentKeyboardState.
+        /// </summary>
+        public bool IsKeyDown(params Keys[] keys)
+        {
+            for (int i = 0; i < keys.Length; i++) {
+                if (CurrentKeyboardState.IsKeyDown(keys[i])) {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Helper for checking if a button was newly pressed during this update.
         /// The controllingPlayer parameter specifies which player to read input for.
         /// If this is null, it will accept input from any player. When a button press
@@ -413,6 +530,89 @@ namespace Power
                         IsNewButtonPress(button, PlayerIndex.Three, out playerIndex) ||
                         IsNewButtonPress(button, PlayerIndex.Four, out playerIndex));
             }
+        }
+
+        /// <summary>
+        /// True if any of the buttons was newly pressed; playerIndex is set as in the
+        /// single-button form.
+        /// </summary>
+        public bool IsNewButtonPress(Buttons[] buttons, PlayerIndex? controllingPlayer,
+                                                     out PlayerIndex playerIndex)
+        {
+            playerIndex = controllingPlayer ?? PlayerIndex.One;
+            for (int i = 0; i < buttons.Length; i++) {
+                if (IsNewButtonPress(buttons[i], controllingPlayer, out playerIndex)) {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Like IsNewButtonPress, but true on every update the button is held.
+        /// </summary>
+        public bool IsButtonDown(Buttons button, PlayerIndex? controllingPlayer,
+                                                 out PlayerIndex playerIndex)
+        {
+            if (controllingPlayer.HasValue) {
+                // Read input from the specified player.
+                playerIndex = controllingPlayer.Value;
+                return CurrentGamePadStates[(int)playerIndex].IsButtonDown(button);
+            } else {
+                // Accept input from any player.
+                return (IsButtonDown(button, PlayerIndex.One, out playerIndex)   ||
+                        IsButtonDown(button, PlayerIndex.Two, out playerIndex)   ||
+                        IsButtonDown(button, PlayerIndex.Three, out playerIndex) ||
+                        IsButtonDown(button, PlayerIndex.Four, out playerIndex));
+            }
+        }
+
+        public bool IsButtonDown(Buttons[] buttons, PlayerIndex? controllingPlayer,
+                                                    out PlayerIndex playerIndex)
+        {
+            playerIndex = controllingPlayer ?? PlayerIndex.One;
+            for (int i = 0; i < buttons.Length; i++) {
+                if (IsButtonDown(buttons[i], controllingPlayer, out playerIndex)) {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Display name of a key: D0 to D9 give the digit, other names are split into words
+        /// ("PageUp" gives "Page Up").
+        /// </summary>
+        public static string KeyToString(Keys key)
+        {
+            if (key >= Keys.D0 && key <= Keys.D9) {
+                return ((int)(key - Keys.D0)).ToString();
+            }
+            return SplitWords(key.ToString());
+        }
+
+        /// <summary>
+        /// Display name of a gamepad button, split into words ("LeftShoulder" gives
+        /// "Left Shoulder").
+        /// </summary>
+        public static string ButtonToString(Buttons button)
+        {
+            return SplitWords(button.ToString());
+        }
+
+        /// <summary>
+        /// Puts a space before each capital or digit that follows a lower-case letter.
+        /// </summary>
+        private static string SplitWords(string name)
+        {
+            var builder = new System.Text.StringBuilder(name.Length + 4);
+            for (int i = 0; i < name.Length; i++) {
+                if (i > 0 && char.IsLower(name[i - 1]) && (char.IsUpper(name[i]) || char.IsDigit(name[i]))) {
+                    builder.Append(' ');
+                }
+                builder.Append(name[i]);
+            }
+            return builder.ToString();
         }
 
         /// <summary>

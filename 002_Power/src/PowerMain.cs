@@ -28,6 +28,13 @@ namespace Power
         /// </summary>
         public static float ScaleFactor = 1f;
 
+        /// <summary>
+        /// Insets in pixels from each screen edge that the interface keeps clear (set by the
+        /// platform start), and the area inside them, which the game computes from the viewport.
+        /// </summary>
+        public static int SafeLeft, SafeRight, SafeTop, SafeBottom;
+        public static Rectangle SafeArea;
+
         public SpriteBatch SpriteBatch;
         public AudioManager GlobalAudio;
         public MusicHandler GlobalMusic;
@@ -37,6 +44,23 @@ namespace Power
 
 
         protected InputState Input = new InputState();
+
+        /// <summary>
+        /// The kind of input used last (Touch, Mouse, Keyboard or Xbox), the pointer in use
+        /// (Touch or Mouse, or Controller once keys or a pad are used), and the button device
+        /// used last (Keyboard or Xbox).
+        /// </summary>
+        public InputActive CurrentInput { get { return Input.CurrentInput; } }
+        public InputActive CurrentPointerInput { get { return Input.CurrentPointerInput; } }
+        public InputActive CurrentButtonInput { get { return Input.CurrentButtonInput; } }
+
+        /// <summary>
+        /// True while the mouse has moved or clicked within the last MouseActivityDuration
+        /// seconds, so the cursor can be hidden once it rests.
+        /// </summary>
+        public bool MouseActivity { get { return mouseActivityTime > 0f; } }
+        private const float MouseActivityDuration = 2f;
+        private float mouseActivityTime = 0f;
         private List<GameScreen> screens = new List<GameScreen>();
         private List<GameScreen> screensToUpdate = new List<GameScreen>();
 
@@ -65,7 +89,7 @@ namespace Power
         /// Maximum capacity is 512, so overlay text longer than that makes StringBuilder throw.
         /// </summary>
         private StringBuilder debugStringBuilder = new StringBuilder(512, 512);
-        private SpriteFont debugFont;
+        public SpriteFont debugFont;
         private Stopwatch stopWatch = new Stopwatch();
         /// <summary>
         /// Static, so values set from anywhere show in the overlay.
@@ -220,6 +244,11 @@ namespace Power
 
             Input.Update();
 
+            if (Input.MouseUsed)
+                mouseActivityTime = MouseActivityDuration;
+            else if (mouseActivityTime > 0f)
+                mouseActivityTime -= (float)gameTime.ElapsedGameTime.TotalSeconds;
+
             PlayerIndex player;
             if (Input.IsNewKeyPress(Keys.OemTilde, null, out player))
             {
@@ -311,7 +340,7 @@ namespace Power
 
             if (GlobalAudio != null)
             {
-                GlobalAudio.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+                GlobalAudio.Update(gameTime);
             }
 
             if (GlobalMusic != null)
@@ -344,7 +373,15 @@ namespace Power
         /// </summary>
         public Vector2 GetMenuMouse(InputState input)
         {
-            Vector2 mousePosition = input.MousePosition();
+            return MenuPointerAdjust(input.MousePosition());
+        }
+
+        /// <summary>
+        /// Maps a pointer position in back buffer pixels into the 1280-wide menu space, as
+        /// GetMenuMouse does for the mouse.
+        /// </summary>
+        public Vector2 MenuPointerAdjust(Vector2 mousePosition)
+        {
             float XAdjust, YAdjust;
 
             AspectRatioAdjust(ScaleFactor, out XAdjust, out YAdjust);
@@ -585,10 +622,11 @@ namespace Power
         #region Screens
 
         /// <summary>
-        /// The new screen goes on top. Its content loads here only after initialization; before
-        /// that, LoadContent loads it.
+        /// The new screen goes on top. Its content loads here only after initialization (and not
+        /// when contentLoaded says LoadScreen already loaded it); before that, LoadContent loads
+        /// it.
         /// </summary>
-        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
+        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer = null, bool contentLoaded = false)
         {
             screen.ControllingPlayer = controllingPlayer;
 
@@ -596,12 +634,23 @@ namespace Power
 
             screen.IsExiting = false;
 
-            if (this.isInitialized)
+            if (this.isInitialized && !contentLoaded)
             {
                 screen.LoadContent();
             }
 
             this.screens.Add(screen);
+        }
+
+        /// <summary>
+        /// Loads a screen's content without adding it, so a loading thread can prepare it; it is
+        /// then added with AddScreen and contentLoaded set.
+        /// </summary>
+        public void LoadScreen(GameScreen screen, PlayerIndex? controllingPlayer)
+        {
+            screen.ControllingPlayer = controllingPlayer;
+            screen.Main = this;
+            screen.LoadContent();
         }
 
         /// <summary>
@@ -637,6 +686,32 @@ namespace Power
             SpriteBatch.Draw(blankTexture, new Microsoft.Xna.Framework.Rectangle(0, 0, viewport.Width, viewport.Height), Color.Black * ((float)alpha/255f));
 
             this.SpriteBatch.End();
+        }
+
+        /// <summary>
+        /// Covers the current viewport with the color at the given opacity, 0 to 1.
+        /// </summary>
+        public void DrawScreenTexture(Color color, float alpha)
+        {
+            Viewport viewport = GraphicsDevice.Viewport;
+
+            this.SpriteBatch.Begin();
+
+            SpriteBatch.Draw(blankTexture, new Microsoft.Xna.Framework.Rectangle(0, 0, viewport.Width, viewport.Height), color * alpha);
+
+            this.SpriteBatch.End();
+        }
+
+        /// <summary>
+        /// Outlines the area inside its edges: the left and right lines are lineWidth wide, the
+        /// top and bottom ones lineHeight high. Draws into a batch that is already begun.
+        /// </summary>
+        public void DrawLineSquare(SpriteBatch spriteBatch, Rectangle area, int lineWidth, int lineHeight, Color color)
+        {
+            spriteBatch.Draw(blankTexture, new Rectangle(area.X, area.Y, area.Width, lineHeight), color);
+            spriteBatch.Draw(blankTexture, new Rectangle(area.X, area.Bottom - lineHeight, area.Width, lineHeight), color);
+            spriteBatch.Draw(blankTexture, new Rectangle(area.X, area.Y, lineWidth, area.Height), color);
+            spriteBatch.Draw(blankTexture, new Rectangle(area.Right - lineWidth, area.Y, lineWidth, area.Height), color);
         }
 
         /// <summary>
