@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Xna.Framework;
 
 namespace Solar2
@@ -14,6 +15,9 @@ namespace Solar2
 			// the crash still ends the process.
 			try
 			{
+			    // Both defaults are read from the program's folder before Main is created.
+			    Solar2.Main.DefaultConfigString = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "config.txt"));
+			    Solar2.Main.DefaultControlsString = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "controls.txt"));
 			    using (var game = new Main())
 					game.Run();
 			}

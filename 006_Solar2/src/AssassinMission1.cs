@@ -9,7 +9,7 @@ namespace Solar2
 
         bool hasDied = false;
 
-        public AssassinMission1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+        public AssassinMission1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null)
             : base(world, "m_assassin1", requiredPlayerBodyType, missionIndicator, requiredMissions)
         {
         }

@@ -29,8 +29,8 @@ namespace Solar2
             this.world = world;
             this.container = container;
             shipType = ShipType.Aura;
-            states.AddState((int)state.Idle, null, StandardIdleUpdate, null);
-            states.AddState((int)state.AttackingAura, null, AttackingUpdate, null);
+            states.AddState((int)State.Idle, null, StandardIdleUpdate, null);
+            states.AddState((int)State.Attacking, null, AttackingUpdate, null);
             sightRange = 600;
             attackRange = 250;
             rotationEase = 16f;
@@ -68,7 +68,7 @@ namespace Solar2
             // must stay paired as the ship is reused from the pool.
             world.combatShips.Add(this);
 
-            states.ChangeToState((int)state.Idle);
+            states.ChangeToState((int)State.Idle);
         }
         
         /// <summary>
@@ -257,10 +257,10 @@ namespace Solar2
             {
                 // A ship that is already attacking keeps its current target, and friendly fire
                 // never makes it retarget.
-                if (states.ActiveState != (int)state.AttackingAura && !FriendlyShip(obj as Ship))
+                if (states.ActiveState != (int)State.Attacking && !FriendlyShip(obj as Ship))
                 {
                     target = obj;
-                    states.ChangeToState((int)state.AttackingAura);
+                    states.ChangeToState((int)State.Attacking);
                 }
             }
         }
@@ -269,12 +269,12 @@ namespace Solar2
         {
             // A new ship in sight replaces the current target unless the ship is already attacking
             // another ship. This lets it switch from a body to a ship.
-            if (states.ActiveState != (int)state.AttackingAura || target.objectType != ObjectType.Ship)
+            if (states.ActiveState != (int)State.Attacking || target.objectType != ObjectType.Ship)
             {
                 if (distSquared <= sightRange * sightRange)
                 {
                     target = other;
-                    states.ChangeToState((int)state.AttackingAura);
+                    states.ChangeToState((int)State.Attacking);
                     // Resetting attackTime delays the first shot at a new target by a full reload.
                     attackTime = 0;
                 }

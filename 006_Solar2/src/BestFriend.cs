@@ -15,7 +15,7 @@ namespace Solar2
 
 		private RightPopup popup;
 
-		public BestFriend(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+		public BestFriend(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null)
 			: base(world, "m_bestFriend", requiredPlayerBodyType, missionIndicator, requiredMissions)
 		{
 		}

@@ -388,7 +388,7 @@ namespace Solar2
 				return;
 			// Particles are skipped when the body plus a margin of three radii is off screen; the
 			// timer has still ticked, so nothing builds up.
-			if (world != null && !world.Camera.OnScreen(position, radius * 3))
+			if (world != null && !world.Camera.OnScreen(this.position, radius * 3))
 				return;
 
 			float random = Funk.RandAngle();

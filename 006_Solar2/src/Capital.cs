@@ -28,8 +28,8 @@ namespace Solar2
             this.world = world;
             this.container = container;
             shipType = ShipType.Capital;
-            states.AddState((int)state.Idle, null, StandardIdleUpdate, null);
-            states.AddState((int)state.AttackingCapital, null, AttackingUpdate, null);
+            states.AddState((int)State.Idle, null, StandardIdleUpdate, null);
+            states.AddState((int)State.Attacking, null, AttackingUpdate, null);
             sightRange = 600;
             attackRange = 350;
             avoidBodyRange = 80;
@@ -62,7 +62,7 @@ namespace Solar2
             // must stay paired as the ship is reused from the pool.
             world.combatShips.Add(this);
 
-            states.ChangeToState((int)state.Idle);
+            states.ChangeToState((int)State.Idle);
         }
         
         /// <summary>
@@ -208,10 +208,10 @@ namespace Solar2
             {
                 // A ship that is already attacking keeps its current target, and friendly fire
                 // never makes it retarget.
-                if (states.ActiveState != (int)state.AttackingCapital && !FriendlyShip(obj as Ship))
+                if (states.ActiveState != (int)State.Attacking && !FriendlyShip(obj as Ship))
                 {
                     target = obj;
-                    states.ChangeToState((int)state.AttackingCapital);
+                    states.ChangeToState((int)State.Attacking);
                 }
             }
         }
@@ -220,12 +220,12 @@ namespace Solar2
         {
             // A ship in sight replaces the target unless one is already a ship. Unlike Aura,
             // attackTime is not reset, so a loaded Capital can fire at once.
-            if (states.ActiveState != (int)state.AttackingCapital || target.objectType != ObjectType.Ship)
+            if (states.ActiveState != (int)State.Attacking || target.objectType != ObjectType.Ship)
             {
                 if (distSquared <= sightRange * sightRange)
                 {
                     target = other;
-                    states.ChangeToState((int)state.AttackingCapital);
+                    states.ChangeToState((int)State.Attacking);
                 }
             }
         }

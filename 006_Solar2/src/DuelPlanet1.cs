@@ -18,7 +18,7 @@ namespace Solar2
         /// </summary>
         bool wasOnScreen = false;
 
-        public DuelPlanet1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions) :
+        public DuelPlanet1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null) :
             base(world, "m_duelPlanet1", requiredPlayerBodyType, missionIndicator, requiredMissions)
         {
 

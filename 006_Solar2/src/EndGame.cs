@@ -40,7 +40,7 @@ namespace Solar2
             bigBang.Wait(2);
             bigBang.Event(delegate
             {
-                world.Particles.CutsceneParticles.NewSimpleParticle(world.Graphics.GetAnim("gameplay",1), 0, ParticleAnimationType.Loop, null, world.Camera.CameraCenter(), Vector2.Zero, 0, 20, 3.2f, Color.White, Color.White, Vector2.Zero, new Vector2(7), SpriteEffects.None);
+                world.Particles.CutsceneParticles.NewSimpleParticle(world.Graphics.GetAnim("gameplay",1), 0, ParticleAnimationType.None, null, world.Camera.CameraCenter(), Vector2.Zero, 0, 20, 3.2f, Color.White, Color.White, Vector2.Zero, new Vector2(7), SpriteEffects.None);
                 // The camera is set again here because the player's camera may have moved during
                 // the first two seconds.
                 world.Player.SetCamera(World.Start_Position + new Vector2(320, 0), .6f);

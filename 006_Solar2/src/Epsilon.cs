@@ -910,7 +910,7 @@ namespace Solar2
 			switch (bodyType)
 			{
 				case BodyType.Asteroid:
-					newBody = Asteroid.NewAsteroid(world.asteroids, position, darkMatterAsteroid ? AsteroidType.DarkMatter : AsteroidType.HullAndCore);
+					newBody = Asteroid.NewAsteroid(world.asteroids, position, darkMatterAsteroid ? AsteroidType.DarkMatter : AsteroidType.Normal);
 					break;
 				case BodyType.Planet:
 					newBody = Planet.NewPlanet(world.planets, position, (float)Create.RandPlanetMass());

@@ -29,8 +29,8 @@ namespace Solar2
             this.world = world;
             this.container = container;
             shipType = ShipType.Heavy;
-            states.AddState((int)state.Idle, null, StandardIdleUpdate, null);
-            states.AddState((int)state.AttackingHeavy, null, AttackingUpdate, null);
+            states.AddState((int)State.Idle, null, StandardIdleUpdate, null);
+            states.AddState((int)State.Attacking, null, AttackingUpdate, null);
             sightRange = 600;
             attackRange = 200;
             avoidBodyRange = 80;
@@ -62,7 +62,7 @@ namespace Solar2
             // must stay paired as the ship is reused from the pool.
             world.combatShips.Add(this);
 
-            states.ChangeToState((int)state.Idle);
+            states.ChangeToState((int)State.Idle);
         }
         
         /// <summary>
@@ -129,8 +129,8 @@ namespace Solar2
             Vector2 toPlanet;
             // Only ships within maxRange of home may pick new body targets. distToHome is squared
             // like the other distances.
-            bool seekTarget = (states.ActiveState == (int)state.Idle ||
-                   (states.ActiveState == (int)state.AttackingHeavy && target.objectType == ObjectType.Ship))
+            bool seekTarget = (states.ActiveState == (int)State.Idle ||
+                   (states.ActiveState == (int)State.Attacking && target.objectType == ObjectType.Ship))
                   && distToHome < maxRange * maxRange;
             
             for (int i = 0; i < nearbyBodies.Count; i++)
@@ -164,13 +164,13 @@ namespace Solar2
                         if (isNomad || (!FriendlyBody(body) && !life.IsIgnoringBody(body)))
                         {
                             target = body;
-                            states.ChangeToState((int)state.AttackingHeavy);
+                            states.ChangeToState((int)State.Attacking);
                         }
                     }
                 }
                 
                 // Closeby target change.
-                if (states.ActiveState == (int)state.AttackingHeavy && target.objectType == ObjectType.Body &&
+                if (states.ActiveState == (int)State.Attacking && target.objectType == ObjectType.Body &&
                     distSquared < distToTarget * 0.2f)
                 {
                     target = body;
@@ -261,10 +261,10 @@ namespace Solar2
             }
             else if (obj != null && obj.objectType == ObjectType.Ship) // Attack other ships when they damage me.
             {
-                if (states.ActiveState != (int)state.AttackingHeavy && !FriendlyShip(obj as Ship))
+                if (states.ActiveState != (int)State.Attacking && !FriendlyShip(obj as Ship))
                 {
                     target = obj;
-                    states.ChangeToState((int)state.AttackingHeavy);
+                    states.ChangeToState((int)State.Attacking);
                 }
             }
             else if (obj != null && obj.objectType == ObjectType.Turret)
@@ -274,10 +274,10 @@ namespace Solar2
                 bool targetIsPlanet = target != null && target.objectType == ObjectType.Body &&
                                       (target as Body).bodyType == BodyType.Planet &&
                                       (target as Planet).life.isLife;
-                if (states.ActiveState == (int)state.Idle || (states.ActiveState == (int)state.AttackingHeavy && !targetIsPlanet))
+                if (states.ActiveState == (int)State.Idle || (states.ActiveState == (int)State.Attacking && !targetIsPlanet))
                 {
                     target = turret.life.body;
-                    states.ChangeToState((int)state.AttackingHeavy);
+                    states.ChangeToState((int)State.Attacking);
                 }
             }
         }
@@ -286,12 +286,12 @@ namespace Solar2
         {
             // Any ship in sight steals the target unless the Heavy is already attacking. It never
             // switches away from a current target this way.
-            if (states.ActiveState != (int)state.AttackingHeavy)
+            if (states.ActiveState != (int)State.Attacking)
             {
                 if (distSquared <= sightRange * sightRange)
                 {
                     target = other;
-                    states.ChangeToState((int)state.AttackingHeavy);
+                    states.ChangeToState((int)State.Attacking);
                 }
             }
         }

@@ -9,7 +9,7 @@ namespace Solar2
 	/// </summary>
 	public class IntroBlackHole : SideMission
 	{
-		public IntroBlackHole(World world, BodyType requiredPlayerBodyType, string[] requiredMissions)
+		public IntroBlackHole(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null)
 			: base(world, "m_introBlackHole", requiredPlayerBodyType, requiredMissions)
 		{
 		}

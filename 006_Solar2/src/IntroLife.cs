@@ -13,7 +13,7 @@ namespace Solar2
     /// </summary>
     public class IntroLife : SideMission
     {
-        public IntroLife(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) : base(world, "m_introLife", requiredPlayerBodyType, requiredMissions)
+        public IntroLife(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null) : base(world, "m_introLife", requiredPlayerBodyType, requiredMissions)
         {
         }
 

@@ -14,7 +14,7 @@ namespace Solar2
     /// </summary>
     public class IntroPlanet : SideMission
     {
-        public IntroPlanet(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) : base(world, "m_introPlanet", requiredPlayerBodyType, requiredMissions)
+        public IntroPlanet(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null) : base(world, "m_introPlanet", requiredPlayerBodyType, requiredMissions)
         {
         }
 

@@ -13,7 +13,7 @@ namespace Solar2
     /// </summary>
     public class IntroRespawn : Mission
     {
-        public IntroRespawn(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) : base(world, "m_introRespawn", requiredPlayerBodyType, -1, requiredMissions)
+        public IntroRespawn(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null) : base(world, "m_introRespawn", requiredPlayerBodyType, -1, requiredMissions)
         {
         }
 

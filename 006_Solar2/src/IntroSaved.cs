@@ -13,7 +13,7 @@ namespace Solar2
     /// </summary>
     public class IntroSaved : SideMission
     {
-        public IntroSaved(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) : base(world, "m_introSaved", requiredPlayerBodyType, requiredMissions)
+        public IntroSaved(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null) : base(world, "m_introSaved", requiredPlayerBodyType, requiredMissions)
         {
         }
 

@@ -14,7 +14,7 @@ namespace Solar2
     /// </summary>
     public class IntroStar : SideMission
     {
-        public IntroStar(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) : base(world, "m_introStar", requiredPlayerBodyType, requiredMissions)
+        public IntroStar(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null) : base(world, "m_introStar", requiredPlayerBodyType, requiredMissions)
         {
         }
 

@@ -21,7 +21,7 @@ namespace Solar2
         /// </summary>
         bool waitingForAbsorb = false;
 
-        public Introduction(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) : base(world, "m_introduction", requiredPlayerBodyType, requiredMissions)
+        public Introduction(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null) : base(world, "m_introduction", requiredPlayerBodyType, requiredMissions)
         {
         }
 

@@ -15,7 +15,7 @@ namespace Solar2
 		private Body body = null; // Planet
 		private Body playerBody = null;
 
-		public Kamikaze1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+		public Kamikaze1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null)
 			: base(world, "m_kamikaze1", requiredPlayerBodyType, missionIndicator, requiredMissions)
 		{
 		}

@@ -36,7 +36,7 @@ namespace Solar2
         private BoundingArea planetArea;
 
         public LifeProtector1(World world, BodyType requiredPlayerBodyType, int missionIndicator,
-            string[] requiredMissions) :
+            string[] requiredMissions = null) :
             base(world, "m_lifeProtector1", requiredPlayerBodyType, missionIndicator, requiredMissions)
         {
             body = null;

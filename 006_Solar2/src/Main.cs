@@ -51,6 +51,7 @@ namespace Solar2
         public static float DPI = 150; // if screen must be scaled down to 720, then dpi = 150; use DPI to calcuate a physical scale (inches, centimeters, millimeters)
 
 		public static bool BusyLoading = false;
+		static bool SafesUpdated = false;
 		bool audioLoadedAlready = false;
 
         private static string OldDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "SavedGames", "solar2_save");
@@ -736,6 +737,24 @@ namespace Solar2
             }
 
             return Type.GetType(string.Format("{0}, {1}", typeName, assemblyName));
+        }
+    }
+
+    /// <summary>
+    /// Saves a Vector2 as its X and Y fields, the members XNA's serializable Vector2 wrote.
+    /// </summary>
+    class Vector2SerializationSurrogate : ISerializationSurrogate
+    {
+        public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+        {
+            Vector2 v = (Vector2)obj;
+            info.AddValue("X", v.X);
+            info.AddValue("Y", v.Y);
+        }
+
+        public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+        {
+            return new Vector2(info.GetSingle("X"), info.GetSingle("Y"));
         }
     }
 }

@@ -35,6 +35,9 @@ namespace Solar2
     public static Color DisabledText = new Color(80, 80, 80);
     public static Color DisabledBackground = new Color(60, 60, 60);
 
+    /// <summary> The game's own Main, so menu pages reach its members as Main.X. </summary>
+    public new Main Main => (Main)base.Main;
+
     #region Protected fields
 
     protected SpriteSheet menuSheet;
@@ -234,7 +237,7 @@ namespace Solar2
     /// <summary>
     /// General method to initialize a standard one column menu
     /// </summary>
-    public void InitializeStandardMenuWide<T>(Vector2 menuPos, List<T> menuItems, Dictionary<int, float> spacers) where T : MenuItem
+    public void InitializeStandardMenuWide<T>(Vector2 menuPos, List<T> menuItems, Dictionary<int, float> spacers = null) where T : MenuItem
     {
         int width = MenuItem.WidestWidth<T>(menuItems);
         int height = MenuItem.HighestHeight<T>(menuItems);

@@ -20,7 +20,7 @@ namespace Solar2
 		/// </summary>
 		private Timer timer = new Timer(8, 1);
 
-		public MissileAvoider1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+		public MissileAvoider1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null)
 			: base(world, "m_missileAvoider1", requiredPlayerBodyType, missionIndicator, requiredMissions)
 		{
 		}
@@ -63,7 +63,7 @@ namespace Solar2
 				vel.Y += Funk.RandFloat(-300, 300);
 				vel.X += Funk.RandFloat(-100, 100);
 
-				Ship ship = Missile.NewMissile(world.missiles, vel, i % 2 == 0 ? 0 : MathHelper.Pi, 2, world.Player.Control, world.Player.Control);
+				Missile ship = Missile.NewMissile(world.missiles, vel, i % 2 == 0 ? 0 : MathHelper.Pi, 2, world.Player.Control, world.Player.Control);
 				ship.SetInfiniteFuel();
 				missiles.Add(ship);
 				// The monitor id is the missile's list index, which later lets the destroyed entry

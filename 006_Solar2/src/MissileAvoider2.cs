@@ -63,7 +63,7 @@ namespace Solar2
 				vel.Y += Funk.RandFloat(-500, 500);
 				vel.X += Funk.RandFloat(-200, 200);
 
-				Ship ship = Missile.NewMissile(world.missiles, vel, i % 2 == 0 ? 0 : MathHelper.Pi, 2, world.Player.Control, world.Player.Control);
+				Missile ship = Missile.NewMissile(world.missiles, vel, i % 2 == 0 ? 0 : MathHelper.Pi, 2, world.Player.Control, world.Player.Control);
 				ship.SetInfiniteFuel();
 				missiles.Add(ship);
 				// The index doubles as the monitor id for nulling the entry later.

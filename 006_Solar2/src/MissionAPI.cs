@@ -735,21 +735,21 @@ namespace Solar2 {
             playerAbsorbMonitors.Clear();            
         }
 
-        public TextBox AddStaticMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnTransitionOff) {
+        public TextBox AddStaticMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually = false, MessageEvent callbackOnTransitionOff = null) {
             Message m = new Message(MessageType.Static, msgID, entityIconIndex, msg, timeOutEventually, callbackOnTransitionOff);
             messages.Add(m);
             MessageAdded();
             return messageTextBox;
         }
 
-        public TextBox AddTimedMessageToQueue(int msgID, int entityIconIndex, string msg, float upTime, MessageEvent callbackOnTransitionOff) {
+        public TextBox AddTimedMessageToQueue(int msgID, int entityIconIndex, string msg, float upTime, MessageEvent callbackOnTransitionOff = null) {
             Message m = new Message(MessageType.Timed, msgID, entityIconIndex, msg, false, callbackOnTransitionOff, upTime);
             messages.Add(m);
             MessageAdded();
             return messageTextBox;
         }
 
-        public TextBox AddInputMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnInput) {
+        public TextBox AddInputMessageToQueue(int msgID, int entityIconIndex, string msg, bool timeOutEventually, MessageEvent callbackOnInput = null) {
             string pressToContinueString = "";
             string yesOrNoString = "";
             switch (world.epsilon.Main.CurrentInput) {

@@ -28,7 +28,7 @@ public class NebulaBase : IDrawableObject
   private SamplerState wrapSamplerState;
   private int sampleSize;
   private int sizeRequired;
-  private EasedFloat blackFade = new EasedFloat(5f, (EaseFunction) ((value, time) => Ease.quadEaseInOut(value, time)));
+  private EasedFloat blackFade = new EasedFloat(5f, new EaseFunction(Ease.quadEaseInOut));
 
   public NebulaBase(World world)
   {

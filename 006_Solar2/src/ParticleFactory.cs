@@ -435,7 +435,7 @@ namespace Solar2
             var p = ZapParticles.GetRawParticle();
             if (p == null) return;
 
-            p.Init(world.Graphics.GetAnim("gameplay", 73), 60, ParticleAnimationType.noRestartTimeBased,
+            p.Init(world.Graphics.GetAnim("gameplay", 73), 60, ParticleAnimationType.NonLooped,
                 startPosition, relativeToStart, Vector2.Zero,
                 0, 0, 0.2f,
                 start, end,

@@ -128,7 +128,7 @@ namespace Solar2
 			physicsOn.Text = Strung.Get ("pause_godon");
 			physicsOn.Position = new Vector2 (560, 270);
 			physicsOn.TextColor = MenuScreen.MenuSelected;
-			physicsOn.ScaleVector = MenuScreen.GetSize (MenuScreen.FontSize.Small);
+			physicsOn.ScaleVector = MenuScreen.GetSize (FontSize.Small);
             physicsOn.Width = 600;
             physicsOn.TextAlign = Align.Center;
             physicsOn.SetOutline(1, MenuScreen.OutlineColor);
@@ -137,7 +137,7 @@ namespace Solar2
 			darkOn.Text = Strung.Get ("pause_darkon");
 			darkOn.Position = new Vector2 (560, 290);
 			darkOn.TextColor = MenuScreen.MenuSelected;
-			darkOn.ScaleVector = MenuScreen.GetSize (MenuScreen.FontSize.Small);
+			darkOn.ScaleVector = MenuScreen.GetSize (FontSize.Small);
             darkOn.TextAlign = Align.Center;
             darkOn.Width = 600;
             darkOn.SetOutline(1, MenuScreen.OutlineColor);

@@ -31,7 +31,7 @@ namespace Solar2
         private bool allXenosShipsKilled;
 
         public PlanetStealer1(World world, BodyType requiredPlayerBodyType,
-            int missionIndicator, string[] requiredMissions) :
+            int missionIndicator, string[] requiredMissions = null) :
             base(world, "m_planetStealer1", requiredPlayerBodyType, missionIndicator,
                 requiredMissions)
         {

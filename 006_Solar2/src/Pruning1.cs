@@ -8,7 +8,7 @@ namespace Solar2 {
     /// touching a planet fails it.
     /// </summary>
     public class Pruning1 : Mission {
-        public Pruning1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions) : base(world, "m_pruning1", requiredPlayerBodyType, missionIndicator, requiredMissions) {}
+        public Pruning1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null) : base(world, "m_pruning1", requiredPlayerBodyType, missionIndicator, requiredMissions) {}
 
         public override void Update(float elapsed) {
             // body is null before Begin and after Reset, so success cannot be checked then.

@@ -18,7 +18,7 @@ public class Quadrants : IDrawableObject
   private QuadrantGraphic titleGraphic;
   private const int tileSize = 1050;
   private SpriteSheetRuntime.Anim stars;
-  private EasedFloat blackFade = new EasedFloat(5f, (EaseFunction) ((value, time) => Ease.quadEaseInOut(value, time)));
+  private EasedFloat blackFade = new EasedFloat(5f, new EaseFunction(Ease.quadEaseInOut));
   public float parallaxFactor = 1f;
   public float alphaFactor = 1f;
 

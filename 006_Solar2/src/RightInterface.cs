@@ -81,7 +81,7 @@ namespace Solar2
             return popup;
         }
 
-        public RightPopup AddBasicPopup(int iconIndex, string overMessage, string underMessage, float totalTime)
+        public RightPopup AddBasicPopup(int iconIndex, string overMessage, string underMessage = null, float totalTime = 0f)
         {
             if (popupPool.IsPoolEmpty())
             {

@@ -259,7 +259,7 @@ namespace Solar2
             // Drops a lost or inactive target, or an asteroid that has since become friendly;
             // nomads then adopt the last target spot as home.
             if (!(target != null && target.isActive) ||
-                (target.objectType == ObjectType.Asteroid && FriendlyBody(target as Body)))
+                (target.objectType == ObjectType.Body && (target as Body).bodyType == BodyType.Asteroid && FriendlyBody(target as Body)))
             {
                 target = null;
                 if (isNomad)

@@ -23,7 +23,7 @@ namespace Solar2
         private Body body = null;
         private bool wasOnScreen = false;
 
-        public DuelStar2(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+        public DuelStar2(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null)
             : base(world, "m_duelStar2", requiredPlayerBodyType, missionIndicator, requiredMissions) { }
 
         /// <summary>

@@ -126,7 +126,7 @@ namespace Solar2
             //
            
 
-            foreach (KeyValuePair<string, CueWrapper> pair in AudioManager.soundEffectCues)
+            foreach (KeyValuePair<string, CueWrapper> pair in soundEffectCues)
             {
                 // Music, menu sounds and the new-message sound are left out, so their volume does
                 // not change with camera distance, zoom or the global sound-effect volume.

@@ -115,7 +115,7 @@ namespace Solar2
 		private void UpdateSafeModeText()
 		{
 			// The key includes the trailing "=" exactly as it is looked up in the config.
-			if (Main.Config.GetBool("UseParticleCPU="))
+			if (Solar2.Main.Config.GetBool("UseParticleCPU="))
 			{
 				safeModeText.TextBuilder.Clear();
 				safeModeText.TextBuilder.Append(Strung.Get("safemode_description"));

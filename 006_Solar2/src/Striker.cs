@@ -25,8 +25,8 @@ namespace Solar2
             this.container = container;
             shipType = ShipType.Striker;
 
-            states.AddState(ShipState.StandardIdle, null, StandardIdleUpdate, null);
-            states.AddState(ShipState.Attacking, null, AttackingUpdate, null);
+            states.AddState((int)State.Idle, null, StandardIdleUpdate, null);
+            states.AddState((int)State.Attacking, null, AttackingUpdate, null);
 
             sightRange = 600f;
             attackRange = 200f;
@@ -59,7 +59,7 @@ namespace Solar2
             controller.NewSimpleAnimation(anim.TotalFrames, true, 60);
 
             (world as World).combatShips.Add(this);
-            states.ChangeToState(ShipState.StandardIdle);
+            states.ChangeToState((int)State.Idle);
         }
 
         /// <summary>
@@ -205,12 +205,12 @@ namespace Solar2
                     {
                         // A ship already in combat keeps its current target when hit by someone
                         // else.
-                        if (states.ActiveState != ShipState.Attacking)
+                        if (states.ActiveState != (int)State.Attacking)
                         {
                             if (!FriendlyShip(obj as Ship))
                             {
                                 target = obj;
-                                states.ChangeToState(ShipState.Attacking);
+                                states.ChangeToState((int)State.Attacking);
                             }
                         }
                     }
@@ -223,13 +223,13 @@ namespace Solar2
 
             // While fighting a ship, a new one only takes over if its squared distance is below
             // 70% of the current target's.
-            if (states.ActiveState == ShipState.Attacking)
+            if (states.ActiveState == (int)State.Attacking)
                 if (target.objectType == ObjectType.Ship)
                     if (distSquared > distToTarget * 0.7f)
                         return;
 
             target = other;
-            states.ChangeToState(ShipState.Attacking);
+            states.ChangeToState((int)State.Attacking);
         }
         public override void Destroy(bool gameplayActive)
         {

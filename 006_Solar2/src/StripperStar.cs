@@ -130,7 +130,7 @@ namespace Solar2
         public override void BlackHoleSucked(BlackHole blackHole, GameObject sucked)
         {
             // Only this mission's black hole counts; other holes are ignored.
-            if (blackHole == body && sucked.objectType == ObjectType.Planet &&
+            if (blackHole == body && sucked.objectType == ObjectType.Body && (sucked as Body).bodyType == BodyType.Planet &&
                 taggedPlanets.Contains(sucked as Body))
             {
                 taggedPlanets.Remove(sucked as Body);
@@ -145,7 +145,7 @@ namespace Solar2
                     api.AddTimedMessageToQueue(0, 4, Strung.Get("mission_stripperstar_success"), 8f);
                 }
             }
-            else if (blackHole == body && sucked.objectType == ObjectType.Planet &&
+            else if (blackHole == body && sucked.objectType == ObjectType.Body && (sucked as Body).bodyType == BodyType.Planet &&
                 sucked == world.Player.Control as Body)
             {
                 api.EndMission(false, true);

@@ -57,7 +57,7 @@ namespace Solar2
         {
             // The world is rendered to its target here, before the main pass, so DrawMenu can
             // composite it under the entries.
-            microWorld.DrawRenderTarget(spriteBatch, Vector2.Zero, microZoom, (this.Main as Main).GetMenuMatrix(viewParent: this));
+            microWorld.DrawRenderTarget(spriteBatch, Vector2.Zero, microZoom, (this.Main as Main).GetMenuMatrix(this));
         }
 
         public override void DrawMenu(SpriteBatch spriteBatch, float localAlpha)
@@ -69,7 +69,7 @@ namespace Solar2
 
             // Entries use the menu matrix so their positions stay in the 1280x720 menu space
             // whatever the window size.
-            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (this.Main as Main).GetMenuMatrix(viewParent: this));
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, (this.Main as Main).GetMenuMatrix(this));
 
             for (int i = 0; i < menuItems.Count; i++)
             {

@@ -18,7 +18,7 @@ namespace Solar2
         Script trialScript;
         bool triedToLevelUpAlready = false;
 
-        public TrialMission(World world, BodyType requiredPlayerBodyType, string[] requiredMissions) : base(world, "m_trialMission", requiredPlayerBodyType, requiredMissions)
+        public TrialMission(World world, BodyType requiredPlayerBodyType, string[] requiredMissions = null) : base(world, "m_trialMission", requiredPlayerBodyType, requiredMissions)
         {
             // The waits add up, so messages fire at 60, 180, 420, 660, 780 and 810 seconds of
             // counted time.

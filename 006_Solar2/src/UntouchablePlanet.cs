@@ -15,7 +15,7 @@ namespace Solar2
 
         private const float distance = 41500f;
 
-        public UntouchablePlanet(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+        public UntouchablePlanet(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null)
             : base(world, "m_untouchablePlanet", requiredPlayerBodyType, missionIndicator, requiredMissions) {
         }
 

@@ -745,7 +745,7 @@ namespace Solar2 {
 			for (int i = 0; i < blackHoles.objects.Count; i++) {
 				for (int j = 0; j < allShips.Count; j++) {
 					BlackHole blackHole = blackHoles.objects[i] as BlackHole;
-					Body b2 = allShips[j];
+					Ship b2 = allShips[j];
 
 					Vector2 d;
 					float distSquared;

@@ -5,7 +5,7 @@ namespace Solar2
 {
     public class XenosPlanet1 : Mission
     {
-        public XenosPlanet1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions)
+        public XenosPlanet1(World world, BodyType requiredPlayerBodyType, int missionIndicator, string[] requiredMissions = null)
             : base(world, "m_xenosPlanet1", requiredPlayerBodyType, missionIndicator, requiredMissions)
         {
             

@@ -17,7 +17,7 @@ namespace Solar2
         private int wave;
 
         public XenosStar1(World world, BodyType requiredPlayerBodyType,
-            int missionIndicator, string[] requiredMissions) :
+            int missionIndicator, string[] requiredMissions = null) :
             base(world, "m_xenosStar1", requiredPlayerBodyType, missionIndicator, requiredMissions)
         {
         }
