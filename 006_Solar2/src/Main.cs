@@ -282,8 +282,14 @@ namespace Solar2
         /// Sets the back buffer to the current display mode in fullscreen and refreshes the viewports.
         /// </summary>
         /// <param name="toFullScreen">Not used; the game always runs fullscreen.</param>
+        bool changingFullScreen;
         public void ChangeFullScreen(bool toFullScreen)
         {
+            // On the desktop, ApplyChanges raises DeviceReset and ClientSizeChanged, whose handlers
+            // call back here; the nested calls have nothing left to do.
+            if (changingFullScreen)
+                return;
+            changingFullScreen = true;
             graphicsDeviceManager.PreferredBackBufferWidth = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Width;
             graphicsDeviceManager.PreferredBackBufferHeight = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode.Height;
             graphicsDeviceManager.IsFullScreen = true;
@@ -291,6 +297,7 @@ namespace Solar2
             UpdateViewports();
             graphicsDeviceManager.ApplyChanges();
             UpdateViewports();
+            changingFullScreen = false;
         }
 
         public void UpdateViewports()
