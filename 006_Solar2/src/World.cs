@@ -168,12 +168,12 @@ namespace Solar2 {
 
 			Graphics.AddDepth(God.FinalCutscene);
 
-			Graphics.AddDepth(God.Missions, "menus");
-			Graphics.AddDepth(LeftInterface, "menus");
-			Graphics.AddDepth(RightInterface, "menus");
-			Graphics.AddDepth(TabletInterface, "gameplay");
+			Graphics.AddDepth(God.Missions, "menus", DrawMethod.NoSpriteBatch);
+			Graphics.AddDepth(LeftInterface, "menus", DrawMethod.NoSpriteBatch);
+			Graphics.AddDepth(RightInterface, "menus", DrawMethod.NoSpriteBatch);
+			Graphics.AddDepth(TabletInterface, "gameplay", DrawMethod.NoSpriteBatch);
 
-			Graphics.AddDepth(Indicators, "menus");
+			Graphics.AddDepth(Indicators, "menus", DrawMethod.NoSpriteBatch);
 
 			Graphics.AddDepth((PlanetDodger)God.Missions.GetMission("m_planetDodger"), "gameplay", DrawMethod.Normal, CameraMethod.Gameplay);
 			Graphics.AddDepth((ConcertChallenge)God.Missions.GetMission("c_concertEncore"), "gameplay", DrawMethod.Normal, CameraMethod.Gameplay);
