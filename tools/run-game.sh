@@ -2,7 +2,8 @@
 # Starts the built game on its own Xvfb display, plays the given xdotool steps and saves a
 # screenshot after each: tools/run-game.sh OUTDIR [STEP ...]
 # A step is "key:NAME" (held for 0.2 s, as a player presses it), "click:X,Y", "type:TEXT" or
-# "wait:SECONDS". Needs Debian's xvfb, xdotool and imagemagick; the game runs with OpenAL's
+# "wait:SECONDS". The screen is 800x480 (SCREEN=WxH to change), the size of the window the game opens
+# when no window manager makes it full screen. Needs Debian's xvfb, xdotool and imagemagick; the game runs with OpenAL's
 # silent output and HOME in OUTDIR, so its saved files land in OUTDIR/home/Documents/SaveData.
 set -u
 out=$(realpath -m "$1"); shift
@@ -10,7 +11,7 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 bin="$root/006_Solar2/bin/Debug/net10.0"
 mkdir -p "$out/home/Documents"
 display=:$((90 + RANDOM % 100))
-Xvfb "$display" -screen 0 1280x720x24 -nolisten tcp >"$out/xvfb.log" 2>&1 &
+Xvfb "$display" -screen 0 "${SCREEN:-800x480}x24" -nolisten tcp >"$out/xvfb.log" 2>&1 &
 xvfb=$!
 sleep 1
 (cd "$bin" && DISPLAY=$display HOME="$out/home" ALSOFT_DRIVERS=null exec ./Solar2) >"$out/game.log" 2>&1 &
