@@ -160,6 +160,7 @@ namespace Power
             foreach (GameScreen screen in screens)
             {
                 screen.LoadContent();
+                screen.ScreenAdded();
             }
 
         }
@@ -624,7 +625,7 @@ namespace Power
         /// <summary>
         /// The new screen goes on top. Its content loads here only after initialization (and not
         /// when contentLoaded says LoadScreen already loaded it); before that, LoadContent loads
-        /// it.
+        /// it. ScreenAdded follows once the screen is loaded and in the list.
         /// </summary>
         public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer = null, bool contentLoaded = false)
         {
@@ -640,6 +641,9 @@ namespace Power
             }
 
             this.screens.Add(screen);
+
+            if (this.isInitialized)
+                screen.ScreenAdded();
         }
 
         /// <summary>

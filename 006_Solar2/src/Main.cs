@@ -586,6 +586,7 @@ namespace Solar2
             Strung.TrySetLanguageFromTwoLetterName(Config.GetString("Language="));
             ParticleGPUSystem.UseCPU = Config.GetBool("UseParticleCPU=");
             Rumbler.RumbleFactor = Config.GetFloat("RumbleFactor=");
+            SolarAudio.GlobalSoundVolume = Config.GetFloat("SoundVolume=");
 
             UseThreadedLoading = Config.GetBool("ThreadedLoading=");
         }

@@ -68,6 +68,9 @@ public class GameStartTests(GameFixture fixture)
         Assert.True(game.GlobalAudio.ContainsCue("menu_select"));
 
         var epsilon = game.GetScreens().OfType<Epsilon>().Single();
+        Assert.Equal(GameStage.BigBang, epsilon.world.God.GameStage);
+        Assert.True(fixture.RunUntil(() => epsilon.world.Player.Control is Asteroid, 60), "Big Bang still at " + epsilon.world.God.GameStage);
+        Assert.DoesNotContain(game.GetScreens(), s => s is MessageErrorScreen);
         Assert.NotNull(epsilon.BeginPause());
         Assert.True(fixture.RunUntil(() => game.GetScreens().Last() is PauseMenuScreen p && p.ScreenState == ScreenState.Active, 10));
         Assert.DoesNotContain(game.GetScreens(), s => s is MessageErrorScreen);
@@ -85,6 +88,12 @@ public class GameStartTests(GameFixture fixture)
         reread.InitAddFloat("MusicVolume=", 0f, 1f);
         Assert.True(reread.TryLoadFromPath(fixture.SaveData, "config.txt"));
         Assert.Equal(0.25f, reread.GetFloat("MusicVolume="));
+
+        Main.Config.SetFloat("SoundVolume=", 0.3f);
+        fixture.Game.SaveConfig();
+        Assert.True(Main.Config.TryLoadFromPath(fixture.SaveData, "config.txt"));
+        fixture.Game.AfterLoadConfig();
+        Assert.Equal(0.3f, SolarAudio.GlobalSoundVolume);
     }
 
     [Fact]
