@@ -345,7 +345,7 @@ namespace Power
             set
             {
                 //keep the interpolation the same even though the transition time has changed
-                if (isTransitioning)
+                if (isTransitioning && transitionTime > 0)
                 {
                     // Keeps the same fraction of progress: 1 second into a 2 second transition
                     // becomes 2 seconds into a 4 second one.
@@ -446,7 +446,7 @@ namespace Power
             set
             {
                 //keep the interpolation the same even though the transition time has changed
-                if (isTransitioning)
+                if (isTransitioning && transitionTime > 0)
                 {
                     currentTime = value * currentTime / transitionTime;
                 }
@@ -544,7 +544,7 @@ namespace Power
             set
             {
                 //keep the interpolation the same even though the transition time has changed
-                if (isTransitioning)
+                if (isTransitioning && transitionTime > 0)
                 {
                     currentTime = value * currentTime / transitionTime;
                 }
