@@ -234,7 +234,7 @@ namespace Power
 			{
 				// The simple segment reports index -1; a segment not in segments reports -1 as
 				// well.
-				int segmentIndex = ( segment == simpleSegment ) ? -1 : Array.IndexOf( segments, segment );
+				int segmentIndex = ( segment == simpleSegment || segments == null ) ? -1 : Array.IndexOf( segments, segment );
 
 				// Cleared before the callback so the callback may start a new segment.
 				segment = null;
@@ -358,7 +358,7 @@ namespace Power
 							//Call event
 							if ( segmentEvent != null )
 							{
-								segmentEvent( Array.IndexOf( segments, segment ), currentFrame, this );
+								segmentEvent( ( segments == null ) ? -1 : Array.IndexOf( segments, segment ), currentFrame, this );
 							}
 							break;
 						}
