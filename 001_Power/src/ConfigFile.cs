@@ -500,7 +500,7 @@ namespace Power
 
                 // The name is removed and the rest is trimmed, so "Name Bob" gives "Bob".
                 // Surrounding whitespace in a stored string is lost on reload.
-                val  = val.Replace(name, "");
+                val  = val.Substring(name.Length);
                 val  = val.Trim();
                 data = val;
                 return true;
@@ -521,7 +521,7 @@ namespace Power
             {
                 string val = String.Copy(currentLine);
 
-                val   = val.Replace(name, "");
+                val   = val.Substring(name.Length);
                 val   = val.Trim();
                 // Boolean.TryParse accepts true or false in any case, with surrounding whitespace
                 // allowed. WriteBool produces "True" or "False".
@@ -540,7 +540,7 @@ namespace Power
             if (currentLine.StartsWith(name, StringComparison.OrdinalIgnoreCase))
             {
                 string val = String.Copy(currentLine);
-                val  = val.Replace(name, "");
+                val  = val.Substring(name.Length);
                 val  = val.Trim();
                 // Uses the invariant culture, so the decimal separator is "." on every locale,
                 // matching WriteFloat.
@@ -560,7 +560,7 @@ namespace Power
             {
                 string val = String.Copy(currentLine);
 
-                val   = val.Replace(name, "");
+                val   = val.Substring(name.Length);
                 val   = val.Trim();
                 // Values outside the int range fail to parse and leave the item unchanged.
                 return Int32.TryParse(val, NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out data);
