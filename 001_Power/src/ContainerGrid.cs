@@ -79,7 +79,7 @@ namespace Power {
 
         public void AddItemAt(T item, int gridX, int gridY) {
             // Out-of-range coordinates are ignored silently; negative ones would throw on the
-            // array. An occupied slot is overwritten while its old item stays a child.
+            // array. An occupied slot is overwritten and its old item is removed as a child.
             if (gridX >= GridXLength || gridY >= GridYLength) return;
             Vector2 itemSlotPosition = GetTopLeftGridPositionAt(gridX, gridY);
             // Centers the item inside its slot, so items smaller than ItemWidth by ItemHeight are
@@ -89,6 +89,7 @@ namespace Power {
             item.SetAbsolutePosition(itemSlotPosition);
             // Forces top-left so the computed offset is not shifted again by the item's own align.
             item.AlignInParent = Align.TopLeft;
+            if (Items[gridX, gridY] != null) RemoveChild(Items[gridX, gridY]);
             AddChild(item);
             Items[gridX, gridY] = item;
             RefreshCount();
