@@ -372,9 +372,11 @@ namespace Power
 		private void InternalApplyLocalVariableRPCs(ref float volume, ref float pitch)
 		{
 			// Every stored name has a function, because both are added together. A name first
-			// introduced through SetLocalVariableRPC has no function and throws here.
+			// introduced through SetLocalVariableRPC has no function and is skipped here.
+			RPCFunctionOnLocalVariable function;
 			foreach (KeyValuePair<string, float> pair in localVolumeRPCVariableTempStorage)
-				volume *= localVolumeRPCVariableFunctions[pair.Key](manager, pair.Value);
+				if (localVolumeRPCVariableFunctions.TryGetValue(pair.Key, out function))
+					volume *= function(manager, pair.Value);
 		}
 
 
