@@ -40,7 +40,7 @@ namespace Power
 			// Without user factories, particles are built as plain ParticleCPU and cast to P, so
 			// this constructor only suits P being ParticleCPU itself.
 			createNewParticle = CreateParticleCPU<P>;
-			createNewContainer = CreateDistributedContainer<P>;
+			createNewContainer = () => new C();
 
 			CreateParticles(basicParticlesCount);
 			CreateContainers(basicContainersCount);
@@ -221,6 +221,12 @@ namespace Power
 			for (int i = activeContainers.Count - 1; i >= 0; i--)
 			{
 				activeContainers[i].ClearAllParticles();
+				activeContainers[i].isActive = false;
+				if (containerDeactivated != null)
+				{
+					containerDeactivated(this, activeContainers[i]);
+				}
+				ReturnContainer(activeContainers[i]);
 			}
 
 			activeContainers.Clear();
