@@ -10,6 +10,7 @@ namespace Power
 		protected FlashTimeline timeline;
 		protected FlashTimelineLibraryContent timelineLibrary;
 		protected PolygonLibraryContent polygonLibrary;
+		private int framesPerSecond;
 
 		public AnimationController controller;
 
@@ -54,6 +55,7 @@ namespace Power
 			polygonLibrary.BuildDictionary();
 			timeline.InitializeContent(polygonLibrary, timelineLibrary);
 
+			framesPerSecond = fps;
 			controller = new AnimationController();
 			controller.NewSimpleAnimation(timeline.TotalFrames, false, fps);
 		}
@@ -61,7 +63,7 @@ namespace Power
 		public void Reset()
 		{
 			controller.Reset();
-			controller.NewSimpleAnimation(timeline.TotalFrames, false, 60);
+			controller.NewSimpleAnimation(timeline.TotalFrames, false, framesPerSecond);
 		}
 
 		public string[] GetSheetsUsed()
