@@ -150,9 +150,9 @@ namespace Power {
             // with that object.
             Vector2 pos = position;
             if(relativePosition != null) pos += relativePosition.RelativePosition;
-            // When a controller exists, the origin follows its current frame. Otherwise frame 0 or
+            // When the particle is animated, the origin follows the controller's current frame. Otherwise frame 0 or
             // the animation's default origin is used.
-            if(controller != null) {
+            if(controller != null && type != ParticleAnimationType.None) {
                 if(customOrigin != null) {
                     spriteBatch.Draw(anim.SpriteSheet.Texture, pos, animRect, color, rotation, anim.GetOrigin(controller.currentFrame, mirror, customOrigin.Value), scale, mirror, 1);
                 }
