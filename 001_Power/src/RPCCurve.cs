@@ -112,7 +112,7 @@ namespace Power
 								p1.Y = p2.Y;
 								p2.Y = swap;
 							}
-							return lmodifier * (float)Math.Log(xPosition - p1.X + 1, (float)Math.Exp((float)Math.Log(p2.X - p1.X) / (p2.Y - p1.Y))) + loffset;
+							return lmodifier * (float)Math.Log(xPosition - p1.X + 1, (float)Math.Exp((float)Math.Log(p2.X - p1.X + 1) / (p2.Y - p1.Y))) + loffset;
 						//exponential
 						case 5:
 							float emodifier = 1;
