@@ -99,8 +99,8 @@ namespace Power
 		/// <param name="force">should we force a sound instance if all are playing?</param>
 		public SoundEffectInstance GetInstance(bool force = false)
 		{
-			// A pool with zero instances never supplies one.
-			if (instances.Length == 0)
+			// A pool with zero instances, or with no effect loaded, never supplies one.
+			if (instances.Length == 0 || instances[0] == null)
 				return null;
 
 			//return the oldest playing item
@@ -154,7 +154,7 @@ namespace Power
 		{
 			for (int x = 0; x < instances.Length; x++)
 			{
-				if (instances[x].State == SoundState.Stopped)
+				if (instances[x] != null && instances[x].State == SoundState.Stopped)
 					return true;
 			}
 
