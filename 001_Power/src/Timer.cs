@@ -107,12 +107,13 @@ namespace Power
                 {
                     // The callback gets the current tick length and returns the next one, so it
                     // can change the tick length as it goes.
+                    float tickLength = totalTime;
                     if (TickFunction != null) totalTime = TickFunction(totalTime);
                     currentTicks++;
 
                     // Keeps the remainder so long frames don't drift; 2.5s elapsed with 1s ticks
                     // gives two ticks and 0.5s left.
-                    time -= totalTime;
+                    time -= tickLength;
 
                     if (useTotalTicks && currentTicks >= totalTicks)
                     {
