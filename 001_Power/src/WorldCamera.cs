@@ -156,17 +156,16 @@ namespace Power
 
 				if ( CameraLockToHorizontalCenter )
 				{
-					// The vertical branches read the stored cameraHeight from the last SetPosition
-					// rather than localCamHeight.
-					localCamPosition.Y = CameraLock.Y + CameraLock.Height / 2 - cameraHeight / 2;
+					// The vertical branches use localCamHeight, derived from the current zoom.
+					localCamPosition.Y = CameraLock.Y + CameraLock.Height / 2 - localCamHeight / 2;
 				}
 				else
 				{
-					if ( CameraLock.Height <= cameraHeight )
+					if ( CameraLock.Height <= localCamHeight )
 					{
 						// Splits the overflow of the view below the lock: view 360 tall over a 300
 						// lock gives 60, so Y moves 30 below the lock top.
-						int bottomDiff = (int)cameraHeight - CameraLock.Height;
+						int bottomDiff = (int)localCamHeight - CameraLock.Height;
 
 						localCamPosition.Y = CameraLock.Top + bottomDiff / 2;
 						localCamHeight = CameraLock.Height;
