@@ -156,6 +156,7 @@ namespace Power
 		{
 			segmentTransition = null;
 			segment = newSegment;
+			isDelaying = false;
 			if(segment.framesPerSecond != 0)
 				framesPerSecond = segment.framesPerSecond;
 			else
