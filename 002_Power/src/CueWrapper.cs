@@ -224,12 +224,12 @@ namespace Power
         }
 
         /// <summary>
-        /// The indexer also accepts a name that was never added, and that breaks the next play with
-        /// KeyNotFoundException, because the function lookup then fails.
+        /// A name that was never added through AddVolumeRPCLocalVariable is ignored.
         /// </summary>
         public void SetLocalVariableRPC(string name, float value)
         {
-            localVolumeRPCVariableTempStorage[name] = value;
+            if (localVolumeRPCVariableFunctions.ContainsKey(name))
+                localVolumeRPCVariableTempStorage[name] = value;
         }
 
         public void UpdateInstance(SoundEffectInstance instance)
