@@ -19,6 +19,7 @@ namespace Power
 
         // Controller
         public AnimationController controller;
+        private int fps;
 
         public FlashTimeline Timeline
         {
@@ -60,6 +61,7 @@ namespace Power
             polygonLibrary.BuildDictionary();
             timeline.InitializeContent(polygonLibrary, timelineLibrary);
 
+            this.fps = fps;
             controller = new AnimationController();
             controller.NewSimpleAnimation(timeline.TotalFrames, false, fps);
         }
@@ -67,8 +69,8 @@ namespace Power
         public void Reset()
         {
             controller.Reset();
-            // Restarts with 60 fps regardless of the fps given to the constructor.
-            controller.NewSimpleAnimation(timeline.TotalFrames, false, 60);
+            // Restarts with the fps given to the constructor.
+            controller.NewSimpleAnimation(timeline.TotalFrames, false, fps);
         }
  
         public string[] GetSheetsUsed()
