@@ -144,10 +144,11 @@ namespace Power
 
             // Angles within 10 degrees count as plain rotation and are averaged; over 170 apart
             // counts as flipped; anything between throws.
-            if (Math.Abs(content.Values[2] - content.Values[3]) < 10f)
+            float skew = MathHelper.ToDegrees(MathHelper.WrapAngle(MathHelper.ToRadians(content.Values[3] - content.Values[2])));
+            if (Math.Abs(skew) < 10f)
             {
                 // If it's not skewed...
-                float rot = (content.Values[2] + content.Values[3]) / 2f;
+                float rot = content.Values[2] + skew / 2f;
                 rotation = MathHelper.ToRadians(rot);
                 flip = SpriteEffects.None;
             }
