@@ -57,10 +57,10 @@ namespace Power
         {
             // With music already playing and a positive fade-out time, the current track fades out
             // first and the new volume and fade-in time are held until then. This branch calls
-            // FadeToMusic.Stop without a null check.
+            // FadeToMusic.Stop only when a track is queued.
             if(CurrentMusic != null && fadeOutTime > 0f)
             {
-                FadeToMusic.Stop();
+                if (FadeToMusic != null) FadeToMusic.Stop();
                 impendingFadeTime = fadeInTime;
                 impendingMusicVolume = volume;
 
