@@ -112,11 +112,11 @@ namespace Power
                 float tRadius = (p.radius + radius) * (p.radius + radius);
                 // Squared distances avoid a square root; strict < means touching circles get no
                 // force.
-                if (dist < tRadius)
+                if (dist < tRadius && dist > 0f)
                 {
                     Vector2 forceDir = new Vector2(distX, distY);
-                    // A polygon exactly at position gives a zero direction, and Normalize divides
-                    // by its zero length.
+                    // A polygon exactly at position has no direction and is skipped by the check
+                    // above.
                     forceDir.Normalize();
                     // Falloff is linear in squared distance: radii 1 and 3 give 16; at distance 2,
                     // (16 - 4) / 16 = 0.75.
