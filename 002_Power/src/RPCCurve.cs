@@ -95,10 +95,10 @@ namespace Power
                                 p0.Y = p1.Y;
                                 p1.Y = tempFloat;
                             }
-                            // Log base chosen so the value rises by (p1.Y - p0.Y) across the
+                            // Logarithm scaled so the value rises by (p1.Y - p0.Y) across the
                             // segment's width; the +1 keeps the logarithm at zero when x equals
                             // p0.X. A descending segment is mirrored by m = -1.
-                            return m * (float)Math.Log(xPosition - p0.X + 1f, (float)Math.Exp((float)Math.Log(p1.X - p0.X) / (p1.Y - p0.Y))) + offset;                        
+                            return m * (p1.Y - p0.Y) * (float)Math.Log(xPosition - p0.X + 1f) / (float)Math.Log(p1.X - p0.X + 1f) + offset;                        
                         case 5:
                             m = 1;
                             offset = p0.Y - 1;
