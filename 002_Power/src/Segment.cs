@@ -150,26 +150,22 @@ namespace Power
 		}
 
 		/// <summary>
-		/// The has flags are set from the all-zero constructor and are not updated here after the
-		/// frame fields are assigned.
+		/// The has flags are set from the frame ranges of each non-null animation.
 		/// </summary>
 		public static Segment BuildFromIndexs(Anim intro, Anim loop, Anim outro)
 		{
 			Segment segment = new Segment(0, 0, 0, 0, 0, 0);
 			if (intro != null)
 			{
-				segment.introFirst = intro.FirstFrame;
-				segment.introLast = intro.LastFrame;
+				segment.SetIntro(intro.FirstFrame, intro.LastFrame);
 			}
 			if (loop != null)
 			{
-				segment.loopFirst = loop.FirstFrame;
-				segment.loopLast = loop.LastFrame;
+				segment.SetLoop(loop.FirstFrame, loop.LastFrame);
 			}
 			if (outro != null)
 			{
-				segment.outroFirst = outro.FirstFrame;
-				segment.outroLast = outro.LastFrame;
+				segment.SetOutro(outro.FirstFrame, outro.LastFrame);
 			}
 			return segment;
 		}
