@@ -552,7 +552,11 @@ namespace Solar2
 
 			// 50 beats = 18.75 s after the last spray, the show ends.
 			showScript.Wait(beat * 50);
-			showScript.Event(ShowOver);
+			showScript.Event(delegate
+			{
+				if (!challengeFinished)
+					ShowOver();
+			});
 			showScript.EndBuild();
 
 			Reset();
