@@ -114,6 +114,11 @@ namespace Solar2
                         backgroundThread.Start();
                     }
 
+                    if (loadingFunction != null)
+                    {
+                        loadingFunction();
+                    }
+
                     Main.RemoveScreen(this);
 
                     foreach (GameScreen screen in screensToLoad)
