@@ -706,7 +706,21 @@ namespace Solar2
         {
             binSerializer.AssemblyFormat = FormatterAssemblyStyle.Simple;
             binSerializer.Binder = binder;
-            CurrentSaveGame = binSerializer.Deserialize(stream) as SaveGame;
+            SaveGame loaded = null;
+            try
+            {
+                loaded = binSerializer.Deserialize(stream) as SaveGame;
+            }
+            catch (Exception)
+            {
+                loaded = null;
+            }
+            if (loaded == null)
+            {
+                CurrentSaveGame = SaveGame.CreateDefault();
+                return;
+            }
+            CurrentSaveGame = loaded;
 			CurrentSaveGame.AfterDeSerialize();
         }
 
