@@ -349,7 +349,7 @@ namespace Solar2
                 {
                     firingMechanisms[i].Deactivate();
                 }
-                else
+                else if (world.Player.Control != null)
                 {
                     firingMechanisms[i].Update(elapsed, world.Player.Control.position);
                 }
