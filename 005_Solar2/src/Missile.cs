@@ -118,7 +118,7 @@ namespace Solar2
             // Hit test compares squared distance with (target radius + distance travelled this
             // frame) squared, so a fast missile still counts as hitting when it would pass the
             // target in one step.
-            if (isActive && distToTarget < (target.radius + thrust * elapsed) * (target.radius + thrust * elapsed))
+            if (isActive && target != null && distToTarget < (target.radius + thrust * elapsed) * (target.radius + thrust * elapsed))
             {
                 if (target != null && target.isActive)
                 {
