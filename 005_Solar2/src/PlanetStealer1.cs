@@ -45,7 +45,7 @@ namespace Solar2
         public override void Update(float elapsed)
         {
             // Before the card leaves the guard the player cannot hold it, so nothing is checked.
-            if (moveLocationStarted)
+            if (moveLocationStarted && world.Player.Control != null)
             {
                 if (!hasInOrbit && world.Player.Control.HasMoon(swipeCard))
                 {
