@@ -193,6 +193,9 @@ namespace Solar2
          time = 0f;
          begun = false;
          latestKills = 0;
+         strikerCount = 8;
+         capitalCount = 2;
+         heavyCount = 2;
       }
 
       #endregion
