@@ -378,7 +378,7 @@ namespace Solar2
                     // For a MultiStar, a tap on the parent also counts even when the nearest child
                     // is outside the radius.
                     if (Vector2.Distance(cameraPosition, minMoon.position) < FinalTapHitRadius()
-                        || (minMoon.bodyType == BodyType.MultiStar && Vector2.Distance(cameraPosition, Control.position) < FinalTapHitRadius()))
+                        || (Control.bodyType == BodyType.MultiStar && Vector2.Distance(cameraPosition, Control.position) < FinalTapHitRadius()))
                     {
                         //Ignore the multistar out of this because its being picked because its to the side of the star
                         if (minMoon.bodyType == BodyType.Star || minMoon.bodyType == BodyType.MultiStar)
