@@ -74,6 +74,7 @@ namespace Solar2
             this.position = position;
             this.mass = mass;
             this.wasNeutron = mass >= 3000f;
+            specials.Clear();
             UpdateComposition();
 
             // The looping sound is created once per activation and cleared in Deactivate, so a
@@ -301,6 +302,8 @@ namespace Solar2
             base.Collision(other, force);
 
             if (parentOrbit != null) parentOrbit.Collision(null, 0f);
+
+            if (other == null) return;
 
             Vector2 relative;
             Vector2.Subtract(ref other.position, ref position, out relative);
