@@ -283,9 +283,9 @@ namespace Solar2
                 return Vector2.Zero;
             }
 
-            // Between 0.6 and 1.3 radii, the output is a unit vector, so full deflection starts
+            // From 0.6 to 1.3 radii, the output is a unit vector, so full deflection starts
             // well inside the rim.
-            if (length <= gamepadSize * 1.3f && length > gamepadSize * 0.6f)
+            if (length <= gamepadSize * 1.3f && length >= gamepadSize * 0.6f)
             {
                 this.relativeGamepadActive = true;
 
@@ -294,9 +294,8 @@ namespace Solar2
                 return relative;
             }
 
-            // Inside 0.6 radii, the vector is negated and divided by a value that is zero or
-            // negative. The result points the same way as the touch, and its length depends on
-            // (0.6r - length).
+            // Inside 0.6 radii, the vector is negated and divided by a negative value. The result
+            // points the same way as the touch, and its length depends on (0.6r - length).
             this.relativeGamepadActive = true;
             relative = -relative;
 
