@@ -243,7 +243,8 @@ namespace Solar2
                                 if (this == BestFriendBody)
                                 {
                                     var missionPointer = ((world as World).God.Missions.CurrentMission as BestFriend);
-                                    missionPointer.FriendLeveledUp(this);
+                                    if (missionPointer != null)
+                                        missionPointer.FriendLeveledUp(this);
                                 }
                             }
 
