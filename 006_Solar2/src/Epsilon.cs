@@ -156,6 +156,8 @@ namespace Solar2
 			Main.GraphicsDevice.DeviceReset -= DeviceReset;
 			Main.Deactivated -= Main_Deactivated;
 			Main.Activated -= Main_Activated;
+
+			content.Unload();
 		}
 
 		public void SaveGame(bool saveSystem)
