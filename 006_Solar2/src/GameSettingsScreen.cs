@@ -181,10 +181,11 @@ namespace Solar2
             // The pause screen goes back to the game before the save is replaced, and the loading
             // screen is started last, once every data store has been reloaded from the fresh save.
             pauseScreen.BackToGame();
-            // This copy of savedOptions is taken before the save is replaced, but nothing after
-            // this line uses it.
+            // This copy of savedOptions is taken before the save is replaced, and is put back
+            // into the fresh save.
             SavedOptions newOptions = Solar2.Main.CurrentSaveGame.savedOptions;
             Solar2.Main.CurrentSaveGame = SaveGame.CreateDefault();
+            Solar2.Main.CurrentSaveGame.savedOptions = newOptions;
             MissionData.LoadMissionsFromSavegame();
             ObjectiveData.LoadObjectivesFromSavegame();
             StatsData.LoadGameStatsFromSavegame();
