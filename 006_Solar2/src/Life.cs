@@ -736,7 +736,7 @@ namespace Solar2
 
 		public void SpawnCapital(bool useAudio)
 		{
-			if (ships.Count >= ShipSlots || !world.God.Create.CanCreateShip<Striker>(world.strikers))
+			if (ships.Count >= ShipSlots || !world.God.Create.CanCreateShip<Capital>(world.capitals))
 				return;
 			
 			Capital newCapital = Capital.NewCapital (world.capitals, Vector2.Zero, this);
@@ -756,7 +756,7 @@ namespace Solar2
 
 		public void SpawnHeavy(bool useAudio)
 		{
-			if (ships.Count >= ShipSlots || !world.God.Create.CanCreateShip<Striker>(world.strikers))
+			if (ships.Count >= ShipSlots || !world.God.Create.CanCreateShip<Heavy>(world.heavys))
 				return;
 			
 			Heavy newHeavy = Heavy.NewHeavy (world.heavys, Vector2.Zero, this);
