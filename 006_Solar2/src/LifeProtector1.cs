@@ -102,7 +102,8 @@ namespace Solar2
 
                     // Keeps the evolved-life asteroid cooldown topped up at 10 on every spawn,
                     // which holds back the planets' own asteroid attacks while the waves run.
-                    for (int i = 0; i < world.Player.Control.moonOrbits.Count; i++)
+                    for (int i = 0; world.Player.Control != null &&
+                        i < world.Player.Control.moonOrbits.Count; i++)
                     {
                         if (world.Player.Control.moonOrbits[i].moon.bodyType != BodyType.Planet)
                             continue;
