@@ -125,6 +125,11 @@ namespace Solar2
             {
                 if (otherScreensAreGone && !doneLoad)
                 {
+                    if (loadingFunction != null)
+                    {
+                        loadingFunction();
+                    }
+
                     // Removing this screen before adding the new ones keeps it from drawing on top
                     // of them.
                     Main.RemoveScreen(this);
