@@ -120,7 +120,7 @@ namespace Solar2
             // Hit test compares squared distance against the target radius plus one frame of
             // travel, so a fast missile cannot step past the target in one frame; at thrust 600,
             // elapsed 1/60 and radius 20 the reach is 30 units.
-            float x = target.radius;
+            float x = target != null ? target.radius : 0;
             if (isActive && distToTarget < (x + thrust * elapsed) * (x + thrust * elapsed))
             {
                 // hit
