@@ -34,7 +34,7 @@ public class NebulaBase : IDrawableObject
   {
     this.world = world;
     this.nebulaTexture = world.epsilon.neublaTexture;
-    world.epsilon.nebulaEffect.Parameters["alphaFactor"].SetValue(0.91f);
+    world.epsilon.nebulaEffect?.Parameters["alphaFactor"].SetValue(0.91f);
     this.blackFade.AbsoluteValue = 1f;
     this.detailSampleOffsetX = Funk.RandInt(0, 600);
     this.detailSampleOffsetY = Funk.RandInt(0, 600);
