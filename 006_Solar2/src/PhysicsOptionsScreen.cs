@@ -101,13 +101,13 @@ namespace Solar2
         void ApplyDefault (object s, PlayerIndexEventArgs pIndex)
         {
 			GameStats.DefaultPhysics ();
-			gravOption.SetSliderValue (GameStats.Adjust_Grav_Factor.Value);
-			collisionDamageOption.SetSliderValue (GameStats.Adjust_CollisionDamage_Factor.Value);
-			playerSpeedOption.SetSliderValue (GameStats.Adjust_PlayerSpeed_Factor.Value);
-			lifeBuildTimeOption.SetSliderValue (GameStats.Adjust_LifeCreationTime_Factor.Value);
-			shipsSpeedOption.SetSliderValue (GameStats.Adjust_ShipSpeed_Factor.Value);
-			lifeExtraShipsOption.SetSliderValue (GameStats.Adjust_ExtraShips_Factor.Value);
-			lifeExtraTurretsOption.SetSliderValue (GameStats.Adjust_ExtraTurrets_Factor.Value);
+			if (gravOption != null) gravOption.SetSliderValue (GameStats.Adjust_Grav_Factor.Value);
+			if (collisionDamageOption != null) collisionDamageOption.SetSliderValue (GameStats.Adjust_CollisionDamage_Factor.Value);
+			if (playerSpeedOption != null) playerSpeedOption.SetSliderValue (GameStats.Adjust_PlayerSpeed_Factor.Value);
+			if (lifeBuildTimeOption != null) lifeBuildTimeOption.SetSliderValue (GameStats.Adjust_LifeCreationTime_Factor.Value);
+			if (shipsSpeedOption != null) shipsSpeedOption.SetSliderValue (GameStats.Adjust_ShipSpeed_Factor.Value);
+			if (lifeExtraShipsOption != null) lifeExtraShipsOption.SetSliderValue (GameStats.Adjust_ExtraShips_Factor.Value);
+			if (lifeExtraTurretsOption != null) lifeExtraTurretsOption.SetSliderValue (GameStats.Adjust_ExtraTurrets_Factor.Value);
         }
 
         public void ApplySettingsAndDuck ()
