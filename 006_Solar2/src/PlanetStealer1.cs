@@ -43,12 +43,12 @@ namespace Solar2
             {
                 // Tracks keeping the planet in orbit by polling each frame and firing only on a
                 // change, so the pickup and loss messages show once per transition.
-                if (!hasInOrbit && world.Player.Control.HasMoon(swipeCard))
+                if (!hasInOrbit && world.Player.Control != null && world.Player.Control.HasMoon(swipeCard))
                 {
                     hasInOrbit = true;
                     SwipeCardPickedUp(0);
                 }
-                else if (hasInOrbit && !world.Player.Control.HasMoon(swipeCard))
+                else if (hasInOrbit && (world.Player.Control == null || !world.Player.Control.HasMoon(swipeCard)))
                 {
                     hasInOrbit = false;
                     SwipeCardLost(0);
