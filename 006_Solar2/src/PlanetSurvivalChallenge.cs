@@ -151,6 +151,9 @@ namespace Solar2
             time = 0F;
             begun = false;
             latestKills = 0;
+            strikerCount = 8;
+            capitalCount = 2;
+            heavyCount = 2;
         }
     }
 }
