@@ -82,12 +82,12 @@ namespace Solar2 {
             // A star activated at 3000 or more starts as a neutron star, so a later drop below
             // 3000 explodes it rather than reverting it to a normal star.
             wasNeutron = mass >= 3000;
+            specials.Clear();
 
             // Runs the stage rules first, which may clamp mass or remove the star, before colour
             // and scale are derived from the resulting mass.
             UpdateComposition();
             shield.SetShield(0);
-            specials.Clear();
 
             starType = StarTypeOnMass(mass);
             starColor.AbsoluteValue = StarColorOnType(starType);
@@ -353,10 +353,10 @@ namespace Solar2 {
             base.Collision(other, force);
             if (starOrbit != null) starOrbit.Collision(null, 0);
 
-            Vector2 collisionAngleVector;
+            Vector2 collisionAngleVector = Vector2.Zero;
             // Angle points from this star toward the other body, so the shield and dust respond on
-            // the struck side; other must be non-null here.
-            Vector2.Subtract(ref other.position, ref position, out collisionAngleVector);
+            // the struck side; with no other body the angle vector stays zero.
+            if (other != null) Vector2.Subtract(ref other.position, ref position, out collisionAngleVector);
 
             Damage(other, force, Funk.VectorToAngle(collisionAngleVector));
         }
