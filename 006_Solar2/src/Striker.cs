@@ -181,8 +181,8 @@ namespace Solar2
         }
         public override void Damage(GameObject obj, float attackDamage, float rotation)
         {
-            // Only the running damage total is passed to the base call, not the incoming amount.
-            base.Damage(obj, damage, rotation);
+            // The incoming amount is passed to the base call.
+            base.Damage(obj, attackDamage, rotation);
             damage += attackDamage;
             // Death needs damage strictly above totalHealth; reaching exactly 8 at base stats
             // survives.
