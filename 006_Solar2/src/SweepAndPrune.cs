@@ -65,9 +65,10 @@ namespace Solar2
 
         public int CompareTo(ExtentBound other)
         {
-            // Bounds with equal values have no fixed order, so boxes that only touch at an edge
-            // may or may not be paired.
-            return value.CompareTo(other.value);
+            // Bounds with equal values put the start of an interval first, so boxes that only
+            // touch at an edge are paired.
+            int result = value.CompareTo(other.value);
+            return result != 0 ? result : other.isMin.CompareTo(isMin);
         }
     }
 
