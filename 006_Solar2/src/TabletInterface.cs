@@ -413,7 +413,7 @@ namespace Solar2
                 relativeGamepadActive = true;
                 return Vector2.Zero; // Dead Zone
             }
-            else if (dist <= gamepadSize * gamepadOvershoot && dist > gamepadSize * 0.6f)
+            else if (dist <= gamepadSize * gamepadOvershoot && dist >= gamepadSize * 0.6f)
             {                
                 // Still active, but in the "soaring" zone we still normalize
                 relativeGamepadActive = true;
@@ -431,13 +431,13 @@ namespace Solar2
                 // This means - in the soar area, the mouse can keep turning in directin (but not get closer), and smoothly brings down
                 relativeGamepadActive = true;
                 
-                // This branch is reached only for 0 < dist <= 0.6 × gamepadSize. It returns the
-                // opposite of the touch offset, not the offset itself.
+                // This branch is reached only for 0 < dist < 0.6 × gamepadSize, where the divisor
+                // below is negative, so the result points the same way as the touch offset.
                 orientation = -orientation;   // Reverse of the circle mouse click position, to get a nice transition.
-                // Past 0.6 × gamepadSize the reversed vector is divided by how far the touch is
-                // beyond that ring. Example: gamepadSize 40 puts the ring at 24, so a touch at
-                // dist 25 gives a length of 25/1, and one at dist 30 gives 30/6 = 5. The output
-                // grows steeply as the thumb nears the ring from outside.
+                // The reversed vector is divided by how far the touch is inside the 0.6 ×
+                // gamepadSize ring. Example: gamepadSize 40 puts the ring at 24, so a touch at
+                // dist 12 gives a length of 12/12 = 1, and one at dist 20 gives 20/4 = 5. The
+                // output grows steeply as the thumb nears the ring from inside.
                 orientation /= dist - gamepadSize * 0.6f;
 
                 return orientation;
