@@ -232,7 +232,7 @@ namespace Solar2
         /// </summary>
         public override void Draw(SpriteBatch spriteBatch, SpriteSheet spritesheet)
         {
-            Draw(spriteBatch, spritesheet, planet.position, 1);
+            Draw(spriteBatch, spritesheet, planet.position, planet.scale);
         }
         public void Draw(SpriteBatch spriteBatch, SpriteSheet spritesheet, Vector2 localPosition, float localScale)
         {
