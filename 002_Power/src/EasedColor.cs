@@ -41,7 +41,7 @@ namespace Power
 		public float TransitionTime {
 			get{ return this.transitionTime; }
 			set {
-				if (isTransitioning)
+				if (isTransitioning && this.transitionTime > 0)
 				{
 					// Keeps the same fraction of progress when the duration changes, e.g. 1 second
 					// into 2 becomes 2 seconds into 4.

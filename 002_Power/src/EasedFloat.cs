@@ -40,7 +40,7 @@ namespace Power
 		public float TransitionTime {
 			get{ return this.transitionTime; }
 			set {
-				if (isTransitioning)
+				if (isTransitioning && this.transitionTime > 0)
 				{
 					// Rescales the elapsed time so progress keeps the same fraction, e.g. 0.5 of 1
 					// second becomes 1 of 2 seconds.

@@ -40,7 +40,7 @@ namespace Power
 		public float TransitionTime {
 			get{ return this.transitionTime; }
 			set {
-				if (isTransitioning)
+				if (isTransitioning && this.transitionTime > 0)
 				{
 					// Keeps progress proportional when the duration changes while moving, e.g. 1
 					// of 4 seconds becomes 0.5 of 2.
