@@ -133,6 +133,7 @@ namespace Power
 		{
 			segmentTransition = null;
 			segment = newSegment;
+			isDelaying = false;
 
 			// A segment fps of 0 means use defaultFramesPerSecond, so 30 fps gives about 0.033s
 			// per frame.
