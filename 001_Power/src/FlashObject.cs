@@ -80,10 +80,11 @@ namespace Power
             color = content.Color;
 
             // Nearly equal angles mean plain rotation, so they are averaged. For example, 30 and
-            // 34 give 32 degrees.
-            if (Math.Abs(content.Values[2] - content.Values[3]) < 10f)
+            // 34 give 32 degrees, and 179 and -179 give 180.
+            float skew = MathHelper.ToDegrees(MathHelper.WrapAngle(MathHelper.ToRadians(content.Values[3] - content.Values[2])));
+            if (Math.Abs(skew) < 10f)
             {
-                float prerotation = (content.Values[2] + content.Values[3]) / 2f; 
+                float prerotation = content.Values[2] + skew / 2f;
                 rotation = MathHelper.ToRadians(prerotation);
                 flip = SpriteEffects.None;
             }
