@@ -70,7 +70,7 @@ namespace Power
 			//if music is playing and should fade out, fade it out and keep the new settings for the fade in
 			if (CurrentMusic != null && fadeOutTime > 0)
 			{
-				manager.StopInstance(FadeToMusic);
+				if (FadeToMusic != null) manager.StopInstance(FadeToMusic);
 				impendingFadeTime = fadeInTime;
 				impendingMusicVolume = volume;
 
