@@ -79,14 +79,15 @@ namespace Power
             time += elapsed;
             if (time > totalTime)
             {
+                float tickLength = totalTime;
                 if (!isTicker)
                 {
-                    // With a tick function, the next interval is computed before subtracting, so
-                    // the carry-over uses the new interval.
+                    // With a tick function, the next interval is computed first; the carry-over
+                    // still subtracts the interval that just ended.
                     totalTime = TickFunction(totalTime);
                 }
                 currentTicks++;
-                time -= totalTime;
+                time -= tickLength;
                 return true;
             }
             return false;
