@@ -555,7 +555,11 @@ namespace Solar2
 
 			#endregion
 
-			showScript.Event(ShowOver);
+			showScript.Event(() =>
+			{
+				if (!challengeFinished)
+					ShowOver();
+			});
 			showScript.EndBuild();
 
 			Reset();
