@@ -601,7 +601,7 @@ namespace Solar2
             }
 
             if (HasTappedBody(tapPos, closestBody, radiusBuffer, absoluteRadius)
-                || (closestBody.bodyType == BodyType.MultiStar && HasTappedBody(tapPos, Control, radiusBuffer, absoluteRadius)))
+                || (Control.bodyType == BodyType.MultiStar && HasTappedBody(tapPos, Control, radiusBuffer, absoluteRadius)))
             {
                 return true;
             }
