@@ -192,7 +192,7 @@ namespace Solar2
 
         public override void Damage(GameObject obj, float attackDamage, float rotation)
         {
-            base.Damage(obj, damage, rotation);
+            base.Damage(obj, attackDamage, rotation);
             damage += attackDamage;
 
             // Death needs accumulated damage strictly above totalHealth.
