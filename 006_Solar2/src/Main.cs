@@ -614,7 +614,7 @@ namespace Solar2
         {
             try
             {
-                CurrentSaveGame = binSerializer.Deserialize(stream) as SaveGame;
+                CurrentSaveGame = (SaveGame)binSerializer.Deserialize(stream);
             }
             catch (Exception e)
             {
