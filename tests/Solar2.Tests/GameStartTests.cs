@@ -76,6 +76,34 @@ public class GameStartTests(GameFixture fixture)
         Assert.DoesNotContain(game.GetScreens(), s => s is MessageErrorScreen);
     }
 
+    /// <summary> The world that the start test loaded; xunit orders this class's tests by their ids, and runs that one first. </summary>
+    World LoadedWorld()
+    {
+        var game = fixture.Game;
+        if (!game.GetScreens().OfType<Epsilon>().Any())
+            LoadingScreen.Load(game, true, PlayerIndex.One, new Epsilon());
+        Assert.True(fixture.RunUntil(() => game.GetScreens().OfType<Epsilon>().Any(e => e.world?.Player.Control != null), 60));
+        return game.GetScreens().OfType<Epsilon>().Single().world;
+    }
+
+    [Fact]
+    public void WorldBodiesEndWithoutATargetOrAnOtherBody()
+    {
+        var world = LoadedWorld();
+        var at = world.Player.Control.position + new Vector2(20000, 0);
+
+        // A star that orbits a star tells its parent of its end with no other body.
+        Star parent = Star.NewStar(world.stars, at, 2000f);
+        Star child = Star.NewStar(world.stars, at + new Vector2(900, 0), 1500f);
+        Assert.NotNull(world.Orbits.InitiateOrbit(parent, child, 50f, 0f));
+        world.RemoveObject(child);
+        Assert.True(parent.isActive);
+
+        // A missile launched with no target flies on toward its last aim point.
+        Missile missile = Missile.NewMissile(world.missiles, at - new Vector2(900, 0), 0f, 5f, null, null);
+        missile.Update(1 / 60f);
+    }
+
     [Fact]
     public void FirstRunSavesTheShippedDefaultsAndSettingsAreReadBack()
     {
