@@ -8,7 +8,7 @@
 set -u
 out=$(realpath -m "$1"); shift
 root=$(cd "$(dirname "$0")/.." && pwd)
-bin="$root/006_Solar2/bin/Debug/net10.0"
+bin="$root/Solar2/bin/Debug/net10.0"
 mkdir -p "$out/home/Documents"
 display=:$((90 + RANDOM % 100))
 Xvfb "$display" -screen 0 "${SCREEN:-800x480}x24" -nolisten tcp >"$out/xvfb.log" 2>&1 &
