@@ -982,8 +982,8 @@ namespace Power
 			// a base at or below 1 with num > 1 gives int.MaxValue.
 			for (int i = 0; i < 1000; i++)
 			{
-				float derp = (float)Math.Pow(baseVal, i);
-				if (derp >= num) return i;
+				float power = (float)Math.Pow(baseVal, i);
+				if (power >= num) return i;
 			}
 			return int.MaxValue;
 		}

@@ -70,14 +70,14 @@ namespace Solar2
             textBox.Alpha = transitionAlpha.Value*alphaFactor;
 
             // Clamped so Append never reads past the end of the message.
-            int num = characterCount;
-            if (num > message.Length)
+            int shownCharacters = characterCount;
+            if (shownCharacters > message.Length)
             {
-                num = message.Length;
+                shownCharacters = message.Length;
             }
 
             textBox.TextBuilder.Remove(0, textBox.TextBuilder.Length);
-            textBox.TextBuilder.Append(message, 0, num);
+            textBox.TextBuilder.Append(message, 0, shownCharacters);
 
             textBox.Draw(spriteBatch);
         }

@@ -177,14 +177,14 @@ namespace Solar2
 
 
             Vector2 start = world.Camera.CameraCenter();
-            int num = 80;
+            int sparkCount = 80;
 
             // During the last second the count falls linearly, for example scriptTime 3.5 gives 80
             // - 40 = 40 sparks, and the color fades the same way.
             if (scriptTime > 3)
             {
                 float t = (scriptTime - 3)/1;
-                num = 80 - (int)(t * 80);
+                sparkCount = 80 - (int)(t * 80);
             }
 
             Color color = Color.White;
@@ -194,7 +194,7 @@ namespace Solar2
                 color = Color.White * (1 - t);
             }
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < sparkCount; i++)
             {
                 Vector2 vel = Funk.RandVector(0, 2600);
                 world.Particles.CutsceneSparkParticles.AddParticle(start, vel, color, 4);

@@ -478,16 +478,15 @@ namespace Solar2 {
 		}
 
 		private Matrix TransformMatrix() { // world matrix for interface
-			float num1 = -50f;
-			num1 = 50f;
+			float slideDistance = 50f;
 
 			Vector2 interfaceSafeArea = new Vector2(PowerMain.SafeArea.Left, PowerMain.SafeArea.Top);
 			interfaceSafeArea = interfaceSafeArea + InterfacePosition;
 			
-			// Slides the panel in from the left. transition.Value runs from 0 to 1; with num1 =
-			// 50, X = (safeX + 50) * t - 50. For example, with safeX = 20, X is -50 when hidden (t
-			// = 0) and 20 when shown (t = 1). Y stays fixed.
-			return Matrix.Identity * Matrix.CreateScale(InterfaceScale, InterfaceScale, 0) * Matrix.CreateTranslation(new Vector3((interfaceSafeArea.X + num1) * transition.Value - num1, interfaceSafeArea.Y, 0));
+			// Slides the panel in from the left. transition.Value runs from 0 to 1; with slideDistance
+			// = 50, X = (safeX + 50) * t - 50. For example, with safeX = 20, X is -50 when hidden (t = 0)
+			// and 20 when shown (t = 1). Y stays fixed.
+			return Matrix.Identity * Matrix.CreateScale(InterfaceScale, InterfaceScale, 0) * Matrix.CreateTranslation(new Vector3((interfaceSafeArea.X + slideDistance) * transition.Value - slideDistance, interfaceSafeArea.Y, 0));
 		}
 
 		public void Draw(SpriteBatch spriteBatch, SpriteSheet spriteSheet) {
