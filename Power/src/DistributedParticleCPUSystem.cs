@@ -274,8 +274,7 @@ namespace Power
 			}
 		}
 
-		//unless done by the user, the base creation of both containers and particles are defined here
-		DistributedParticleCPUContainer<PP> CreateDistributedContainer<PP>() where PP : ParticleCPU, new() => new DistributedParticleCPUContainer<PP>();
+		//unless done by the user, the base creation of particles is defined here
 		PP CreateParticleCPU<PP>() where PP : ParticleCPU, new() => (PP)new ParticleCPU();
 	}
 }
