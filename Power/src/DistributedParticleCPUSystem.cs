@@ -37,8 +37,7 @@ namespace Power
 		{
 			this.createMoreParticles = createMoreParticles;
 
-			// Without user factories, particles are built as plain ParticleCPU and cast to P, so
-			// this constructor only suits P being ParticleCPU itself.
+			// Without user factories, particles are built with P's own constructor.
 			createNewParticle = CreateParticleCPU<P>;
 			createNewContainer = () => new C();
 
@@ -275,6 +274,6 @@ namespace Power
 		}
 
 		//unless done by the user, the base creation of particles is defined here
-		PP CreateParticleCPU<PP>() where PP : ParticleCPU, new() => (PP)new ParticleCPU();
+		PP CreateParticleCPU<PP>() where PP : ParticleCPU, new() => new PP();
 	}
 }
