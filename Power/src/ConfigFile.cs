@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace Power
 {
@@ -398,7 +399,8 @@ namespace Power
         }
 
         /// <summary>
-        /// Each line is offered to every registered item, so a later line for the same name wins.
+        /// Each line is offered to the longest registered name that starts it, so a later line
+        /// for the same name wins.
         /// Lines that do not start with a name, or that fail to parse, change nothing. Parsed
         /// values still go through the setters, so bounds apply.
         /// </summary>
@@ -414,6 +416,10 @@ namespace Power
                 }
                 foreach (var pair in items)
                 {
+                    if (items.Keys.Any(name => name.Length > pair.Key.Length && currentLine.StartsWith(name, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        continue;
+                    }
                     switch(pair.Value.type)
                     {
                     case 0:

@@ -57,6 +57,16 @@ public class ConfigFileTests
         Assert.False(back.TryLoadFromPath(dir, "absent.txt"));
         Directory.Delete(dir, true);
     }
+
+    [Fact]
+    public void ALineGoesOnlyToTheLongestNameThatStartsIt()
+    {
+        var c = new ConfigFile();
+        c.InitAddString("Music");
+        c.InitAddFloat("MusicVolume", 0f, 1f);
+        c.InitDefault("MusicSpace\nMusicVolume0.5");
+        Assert.Equal(("Space", 0.5f), (c.GetString("Music"), c.GetFloat("MusicVolume")));
+    }
 }
 
 public class StrungTests
@@ -153,5 +163,14 @@ public class ParticleCPUSystemTests
         Assert.Equal(2, system.particles.Count);
         system.ClearAllParticles();
         Assert.Empty(system.particles);
+    }
+
+    class Spark : ParticleCPU { }
+
+    [Fact]
+    public void DistributedSystemWithoutFactoriesBuildsParticlesOfItsOwnType()
+    {
+        var system = new DistributedParticleCPUSystem<DistributedParticleCPUContainer<Spark>, Spark>(2, 1, false);
+        Assert.NotNull(system.GetContainer());
     }
 }
